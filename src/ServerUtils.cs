@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public static class ServerUtils
+{
+	private const string SERVER_URL = "http://203.0.113.10";
+	
+	public static void TextFile_Save(string pFileName, string pData)
+	{
+		WWWForm form = new WWWForm();
+		form.AddField("xFileName", pFileName);
+		// Sent as the form fields xFileName and xData.
+		form.AddField("xData", pData);
+		
+		WWW www = new WWW(SERVER_URL + "/_process/textfile_save.php", form);
+		while(!www.isDone && www.error != null) { }
+		if(www.error != null)
+		{
+			Debug.Log(">>> WWW Error: " + www.error);
+		}
+	}
+	
+	public static string TextFile_Get(string pFileName)
+	{
+		string returnValue = string.Empty;
+		
+		// The file name is URL-escaped as ASCII before it goes into the query string.
+		WWW www = new WWW(SERVER_URL + "/_process/textfile_get.php?xFileName=" + WWW.EscapeURL(pFileName, System.Text.Encoding.ASCII));
+		while(!www.isDone && www.error != null) { }
+		if(www.error != null)
+		{
+			Debug.Log(">>> WWW Error: " + www.error);
+		}
+		else
+		{
+			returnValue = www.text;
+		}
+		return returnValue;
+	}
+}
