@@ -341,7 +341,7 @@ public abstract class BAG_BaseMode : MonoBehaviour {
         SaveShiftData();
         
         //Analysis - Level end
-        levelFailType = shiftSuccess == true ? LevelFailType.None : (GetStars() == 0 && levelFailType == LevelFailType.None ? LevelFailType.PointScore : levelFailType);
+        levelFailType = shiftSuccess == true ? LevelFailType.None : (GetStars() == 0 && levelFailType == LevelFailType.None ? LevelFailType.NoStar : levelFailType);
         AnalyticsManager.Level_Finish(shiftDataStart, levelFailType, (int)scoringRules.score, GetStars(), shiftData.GetMedals(), GetBrokenItems(), GetBrokenItemList());
         
         // Fires the pack-finished event only when this shift moved the pack from below 1 to at
@@ -685,7 +685,7 @@ public abstract class BAG_BaseMode : MonoBehaviour {
         else if (levelType == LevelType.Puzzle)
         {
             // Chinese iOS builds use the standard bundle for puzzle levels.
-            if (BuildSettings.BuildLanguage == HVBuildLanguage.Chinese && (BuildSettings.BuildTarget == HVBuildTarget.iOSUniversal || BuildSettings.BuildTarget == HVBuildTarget.iOS))
+            if (BuildSettings.BuildLanguage == HVBuildLanguage.Chinese && (BuildSettings.BuildTarget == HVBuildTarget.iOSUniversal || BuildSettings.BuildTarget == HVBuildTarget.SkyNet))
             {
                 bundle = ResourceManager.standardBundle;
             }

@@ -350,7 +350,7 @@ public class BAG_BaseScoringRules : MonoBehaviour
 	/// <param name="grocery"></param>
 	/// <param name="scoreValue"></param>
 	/// <param name="text"></param>
-	public void ShowGroceryScoreVFX(GroceryData grocery, float scoreValue, string text, float delay)
+	public void ShowGroceryScoreVFX(GroceryData grocery, float scoreValue, string text, float delay = 0f)
 	{
 		Bounds ownerBounds = grocery.owner.GetColliderBounds();
 		ShowScoreVFX(ownerBounds.center, scoreValue, text, delay);
@@ -543,7 +543,7 @@ public class BAG_BaseScoringRules : MonoBehaviour
 	#endregion
 	
 	#region other stuff
-	public void ShowBagVFX(float scoreValue, string text, float delay)
+	public void ShowBagVFX(float scoreValue, string text, float delay = 0f)
 	{
 		if (Managers.Game.currentShift.gameplayState != GameplayState.RESULTS)
 		{

@@ -85,7 +85,7 @@ public class BAG_Conveyor : MonoBehaviour
 	//---------------------------------------------------------------------------
 	void Update () 
 	{
-		if( Managers.Game.currentShift != null && Managers.Game.currentShift.gameplayState != GameplayState.NONE )
+		if( Managers.Game.currentShift != null && Managers.Game.currentShift.gameplayState != GameplayState.INTRO )
 		{
 			// Phases run in order: wait for the start delay, then the acceleration delay, then
 			// raise speed each frame until it reaches maxConveyorSpeed. Speed can overshoot the

@@ -52,7 +52,7 @@ public class BAG_Credits : MonoBehaviour, ILanguageRuntimeAsset
 		
 		// Non-internal builds hide and disable the debug buttons; their delegates are also only
 		// registered for internal builds.
-		if(BuildSettings.BuildType != BuildType.Internal)
+		if(BuildSettings.BuildType != HVBuildType.Debug)
 		{
 			eraseButton.controlIsEnabled = false;
 			eraseButton.Hide(true);
@@ -66,7 +66,7 @@ public class BAG_Credits : MonoBehaviour, ILanguageRuntimeAsset
 		
 		// On this build target all external link buttons are hidden, including the child icon
 		// sprites that Hide on the button does not cover.
-		if(BuildSettings.BuildTarget == HVBuildTarget.Melrito)
+		if(BuildSettings.BuildTarget == HVBuildTarget.Fuhu)
 		{
 			facebookButton.controlIsEnabled = false;
 			facebookButton.Hide(true);
@@ -84,7 +84,7 @@ public class BAG_Credits : MonoBehaviour, ILanguageRuntimeAsset
 	void Update () 
 	{	
 		// swapping files for migrating old save data
-		if(BuildSettings.BuildType == BuildType.Internal 
+		if(BuildSettings.BuildType == HVBuildType.Debug 
 			&& Managers.Game.gameState == GameState.CREDITS)
 		{
 			// Internal only: uploads the local profile0 file to the server under a key built from
@@ -311,7 +311,7 @@ public class BAG_Credits : MonoBehaviour, ILanguageRuntimeAsset
 		twitterButton.SetInputDelegate(TwitterButtonDelegate);
 		
 		// if internal
-		if(BuildSettings.BuildType == BuildType.Internal)
+		if(BuildSettings.BuildType == HVBuildType.Debug)
 		{
 			eraseButton.SetInputDelegate(EraseButtonDelegate);
 			unlockButton.SetInputDelegate(UnlockButtonDelegate);

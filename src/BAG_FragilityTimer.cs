@@ -113,7 +113,7 @@ public class BAG_FragilityTimer : MonoBehaviour
 				timerLabel.Text = timerValueCeil.ToString();
 			}
 			
-			if(caller.grocery.groceryData.orientation == Orientation.NONE || caller.grocery.groceryData.orientation == Orientation.DOWN)
+			if(caller.grocery.groceryData.orientation == Orientation.UP || caller.grocery.groceryData.orientation == Orientation.DOWN)
 			{
 				transform.position = caller.transform.TransformPoint(caller.fragilityTimerOffset) + Vector3.back*4f;
 			}

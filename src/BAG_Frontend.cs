@@ -11,7 +11,7 @@ public class BAG_Frontend : MonoBehaviour {
   /// Outside kickstart and main menu the doors start already 10 units apart, that is open.
   /// </summary>
   private void Awake() {
-    if(Managers.Game.gameState != GameState.KICKSTART && 
+    if(Managers.Game.gameState != GameState.GAME_INIT && 
       Managers.Game.gameState != GameState.MAIN_MENU) {
 
       leftDoorSprite.transform.Translate(Vector3.left*10.0f, Space.World);

@@ -28,14 +28,14 @@ public class BAG_GoalGroceriesUpright : BAG_Goal
 					// NONE means every grocery must be upright.
 					if (groceryToHaveUpright == GroceryType.NONE)
 					{
-						if (grocery.orientation != BagOri.Upright)
+						if (grocery.orientation != Orientation.UP)
 						{
 							numbNotUpright++; 
 						}
 					}
 					else
 					{
-						if ((grocery.groceryType == groceryToHaveUpright) && (grocery.orientation != BagOri.Upright))
+						if ((grocery.groceryType == groceryToHaveUpright) && (grocery.orientation != Orientation.UP))
 						{
 							numbNotUpright++;
 						}

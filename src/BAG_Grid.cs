@@ -35,7 +35,7 @@ public class BAG_Grid : MonoBehaviour
 			switch(Managers.Game.currentShift.gameplayState)
 			{
 			case GameplayState.PLACEMENT:
-			case GameplayState.NONE:
+			case GameplayState.INTRO:
 				if(gridHasChanged)
 				{
 					CheckGroupings();

@@ -204,7 +204,7 @@ public class BAG_Intro : MonoBehaviour {
 		StartCoroutine(Hide());
 		PopupManager.PopUp_Show_Loading(null);
 		AdvertManager.Banner_Hide();
-		if (Managers.Game.currentShift.levelType == LevelType.SINGLE || Managers.Game.currentShift.levelType == LevelType.Rampage || Managers.Game.currentShift.levelType == LevelType.Puzzle) {
+		if (Managers.Game.currentShift.levelType == LevelType.Standard || Managers.Game.currentShift.levelType == LevelType.Rampage || Managers.Game.currentShift.levelType == LevelType.Puzzle) {
 			Managers.Game.SetState(GameState.SHIFT_SELECT);
 		}
 		else {

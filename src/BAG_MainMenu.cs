@@ -103,7 +103,7 @@ public class BAG_MainMenu : MonoBehaviour
 
 		// Coming from the brand splash, the doors shut instantly and the screen fades in after a
 		// 0.1s pause. Coming from pack select, the doors close over one second instead.
-		if(fromState == GameState.SPLASH_BRAND)
+		if(fromState == GameState.GAME_INIT)
 		{
 			frontend.CloseDoors(0f);
 			yield return new WaitForSeconds(0.1f);

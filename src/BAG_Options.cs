@@ -1,5 +1,4 @@
 using UnityEngine;
-using Hardware;
 
 public class BAG_Options : MonoBehaviour
 {
@@ -397,8 +396,8 @@ public class BAG_Options : MonoBehaviour
 			Managers.Audio.Mute(Settings.Audio.sfxEnabled);
 			soundToggleIcon.SetState(Settings.Audio.sfxEnabled ? 0 : 1);
 			
-			AnalyticsManager.ButtonEvent_Set(Settings.Audio.sfxEnabled ? AnalyticsManager.AnalyticsButtonEvent.MuteSoundON :
-			                                                    		 AnalyticsManager.AnalyticsButtonEvent.MuteSoundOFF);
+			AnalyticsManager.ButtonEvent_Set(Settings.Audio.sfxEnabled ? AnalyticsManager.AnalyticsButtonEvent.SoundOn :
+			                                                    		 AnalyticsManager.AnalyticsButtonEvent.SoundOff);
 	    }
 	}
 	

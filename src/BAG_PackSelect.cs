@@ -186,7 +186,7 @@ public class BAG_PackSelect : MonoBehaviour {
 			// Lite iOS builds leave out non-lite packs entirely. Other Lite targets list them, and
 			// tapping one links to the paid version.
 			if(BuildSettings.BuildVariant == HVBuildVariant.Lite &&
-				(BuildSettings.BuildTarget == HVBuildTarget.iOSUniversal || BuildSettings.BuildTarget == HVBuildTarget.iOSRetina) &&
+				(BuildSettings.BuildTarget == HVBuildTarget.iOSUniversal || BuildSettings.BuildTarget == HVBuildTarget.iPhone) &&
 				!Managers.Game.shiftPacks[x].lite)
 			{
 				continue;

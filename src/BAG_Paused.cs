@@ -184,7 +184,7 @@ public class BAG_Paused : MonoBehaviour {
 			LiteManager.Banner_Hide(false);
 		}
 		PopupManager.PopUp_Show_Loading(null);
-		if (Managers.Game.currentShift.levelType == LevelType.SINGLE || Managers.Game.currentShift.levelType == LevelType.Rampage || Managers.Game.currentShift.levelType == LevelType.Puzzle) {
+		if (Managers.Game.currentShift.levelType == LevelType.Standard || Managers.Game.currentShift.levelType == LevelType.Rampage || Managers.Game.currentShift.levelType == LevelType.Puzzle) {
 			Managers.Game.SetState(GameState.SHIFT_SELECT);
 		}
 		else {

@@ -643,7 +643,7 @@ public class BAG_Results : MonoBehaviour
 		
 		// Arcade, Rampage and Puzzle levels return to level selection; other level types return to
 		// pack selection.
-		if(Managers.Game.currentShift.levelType == LevelType.Arcade 
+		if(Managers.Game.currentShift.levelType == LevelType.Standard 
 			|| Managers.Game.currentShift.levelType == LevelType.Rampage
 			|| Managers.Game.currentShift.levelType == LevelType.Puzzle)
 			Managers.Game.SetState(GameState.SHIFT_SELECT);

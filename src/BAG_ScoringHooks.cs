@@ -1,5 +1,3 @@
-using JaltaTro.Continuation;
-using JaltaTro;
 using UnityEngine;
 
 /// <summary>
@@ -11,7 +9,7 @@ public class BAG_DefaultScoringHooks : BAG_BaseScoringRules
 	public override void GroceryAdded(GroceryData grocery)
 	{
 		//Random Item
-		if (starMode == StarMode.NONE)
+		if (starMode == StarMode.SCORE)
 		{
 			score += grocery.scoreValue;
 			// The on-screen value matches what was added to score, so the popup and total stay in
@@ -29,7 +27,7 @@ public class BAG_DefaultScoringHooks : BAG_BaseScoringRules
 	public override void GroceryBroken(GroceryData grocery)
 	{
 		//Random Item
-		if (starMode == StarMode.NONE)
+		if (starMode == StarMode.SCORE)
 		{
 			// Broken items cost exactly what they would have earned, so a bag-then-break nets
 			// zero.
@@ -40,7 +38,7 @@ public class BAG_DefaultScoringHooks : BAG_BaseScoringRules
 
 	public override void SpeedBagger(GroceryData grocery)
 	{
-		if (starMode == StarMode.NONE)
+		if (starMode == StarMode.SCORE)
 		{
 			score += 250;
 			ShowGroceryScoreVFX(grocery, 250f, LanguageManager.String_TryGetValue("GamePlay.Scoring.SpeedBagger"), 1f);
@@ -54,7 +52,7 @@ public class BAG_DefaultScoringHooks : BAG_BaseScoringRules
 
 	public override void SuperSpeedBagger(GroceryData grocery)
 	{
-		if (starMode == StarMode.NONE)
+		if (starMode == StarMode.SCORE)
 		{
 			score += 500;
 			ShowGroceryScoreVFX(grocery, 500f, LanguageManager.String_TryGetValue("GamePlay.Scoring.SuperSpeedBagger"), 1f);
@@ -68,7 +66,7 @@ public class BAG_DefaultScoringHooks : BAG_BaseScoringRules
 
 	public override void DestructionDerby(GroceryData grocery)
 	{
-		if (starMode == StarMode.NONE)
+		if (starMode == StarMode.SCORE)
 		{
 			// Five breaks in a row cost 500 normally but earn 5 in DESTROY mode.
 			score -= 500;
@@ -98,7 +96,7 @@ public class BAG_DefaultScoringHooks : BAG_BaseScoringRules
 		if (bag.fullnessPercent > 99)
 		{
 			//Completion 100%
-			if (starMode == StarMode.NONE)
+			if (starMode == StarMode.SCORE)
 			{
 				score += 1000;
 				ShowBagVFX(1000f, LanguageManager.String_TryGetValue("GamePlay.Scoring.100PercentFull"));
@@ -108,7 +106,7 @@ public class BAG_DefaultScoringHooks : BAG_BaseScoringRules
 		else if (bag.fullnessPercent > 89)
 		{
 			//Completion 90%
-			if (starMode == StarMode.NONE)
+			if (starMode == StarMode.SCORE)
 			{
 				score += 500;
 				ShowBagVFX(500f, LanguageManager.String_TryGetValue("GamePlay.Scoring.90PercentFull"));
@@ -118,7 +116,7 @@ public class BAG_DefaultScoringHooks : BAG_BaseScoringRules
 		else if (bag.fullnessPercent > 79)
 		{
 			//Completion 80%
-			if (starMode == StarMode.NONE)
+			if (starMode == StarMode.SCORE)
 			{
 				score += 250;
 				ShowBagVFX(250f, LanguageManager.String_TryGetValue("GamePlay.Scoring.80PercentFull"));
@@ -126,7 +124,7 @@ public class BAG_DefaultScoringHooks : BAG_BaseScoringRules
 		}
 
 		//Time Bonus
-		if (starMode == StarMode.NONE)
+		if (starMode == StarMode.SCORE)
 		{
 			float timeScore = 500f;
 			// Time bonus starts at 500 and loses 10 per whole second beyond the first 5; start and
@@ -511,7 +509,7 @@ public class BAG_RampageScoringHooks : BAG_DefaultScoringHooks
 	public override void GroceryBroken(GroceryData grocery)
 	{
 		//Random Item
-		if (starMode == StarMode.NONE)
+		if (starMode == StarMode.SCORE)
 		{
 			// Breaking adds points here instead of subtracting them, and unlike the base rule
 			// shows no popup.

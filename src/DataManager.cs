@@ -1,5 +1,4 @@
 using UnityEngine;
-using Anim;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 

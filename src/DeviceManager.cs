@@ -84,7 +84,7 @@ public class DeviceManager
         __search = null;
         __menu = null;
     }
-    public static void Android_Buttons_Set(AndroidButtonEvent pBackCallback, AndroidButtonEvent pSearchCallback, AndroidButtonEvent pMenuCallback) {
+    public static void Android_Buttons_Set(AndroidButtonEvent pBackCallback, AndroidButtonEvent pSearchCallback = null, AndroidButtonEvent pMenuCallback = null) {
         __back = pBackCallback;
         __search = pSearchCallback;
         __menu = pMenuCallback;

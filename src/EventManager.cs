@@ -1,7 +1,4 @@
-using Anim;
 using System.Collections;
-
-public delegate void OnEventDelegate(EventBase evt);
 
 public class EventManager
 {

@@ -99,7 +99,7 @@ public class GameManager : MonoBehaviour
 
         // Coming from NONE means the game has just started, so the menu intro plays once before
         // the looping theme.
-        if (fromState == GameState.NONE)
+        if (fromState == GameState.GAME_INIT)
         {
             ResourceManager.frontendBundle.Load();
             AudioClip introTrack = (AudioClip)ResourceManager.frontendBundle.RetrieveAsset("BAG_Music_Menus_MainTheme_Intro");
@@ -189,7 +189,7 @@ public class GameManager : MonoBehaviour
     {
         float fadeOutTime = 0.5f;
         // Music is not stopped when restarting gameplay from gameplay or on the very first load.
-        if (fromState != GameState.NONE && fromState != GameState.GAMEPLAY)
+        if (fromState != GameState.GAME_INIT && fromState != GameState.GAMEPLAY)
             Managers.Audio.StopMusic(fadeOutTime);
 
         if (fromState == GameState.SHIFT_SELECT)
@@ -212,7 +212,7 @@ public class GameManager : MonoBehaviour
 
         // On the first load the current scene is already the level, so nothing is swapped and it
         // just fades in.
-        if (prevState != GameState.NONE) //if this is the first time loading a level, don't actually swap anything; just load the first scene
+        if (prevState != GameState.GAME_INIT) //if this is the first time loading a level, don't actually swap anything; just load the first scene
         {
             if (currentShiftPack != null)
             {

@@ -11,7 +11,7 @@ public class GroceryData
 	public BAG_Grocery owner = null;
 	
 	//used by contains, state tracking, decrement strength
-	public GroceryType groceryType = GroceryType.GROCERY_BREAD;
+	public GroceryType groceryType = GroceryType.BAGUETTE;
 	
 	//the base score for this object, before multipliers
 	public int scoreValue = 10;

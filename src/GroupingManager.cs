@@ -501,7 +501,7 @@ public class Group
 	/// </summary>
 	private void ApplyScoreBonus (float delay)
 	{
-		if (Managers.Game.currentShift.scoringRules.starMode == BAG_ScoringRules.StarMode.POINT_BASED)
+		if (Managers.Game.currentShift.scoringRules.starMode == StarMode.SCORE)
 		{
 			Managers.Game.currentShift.scoringRules.ApplyScoreDelay(scoreBonus, delay);
 		}
@@ -518,7 +518,7 @@ public class Group
 		string vfxText = string.Empty;
 		// The "+N" line shows only when points are really awarded.
 		if (scoreBonus > 0 && 
-			Managers.Game.currentShift.scoringRules.starMode == BAG_ScoringRules.StarMode.POINT_BASED)
+			Managers.Game.currentShift.scoringRules.starMode == StarMode.SCORE)
 		{
 			vfxText = string.Format("{0}\n+{1}", triggerVFXTextLocalized, scoreBonus);
 		}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using B2LanguageUtils;
 
 public class Language {
 

@@ -227,7 +227,7 @@ public class Managers : MonoBehaviour
 	
 	private void Start()
 	{
-		if (BuildSettings.BuildAdvertising != HVBuildAdvCap.None)
+		if (BuildSettings.BuildAdvertising != HVBuildAdvertising.None)
 		{
 			AdvertManager.Init();
 		}

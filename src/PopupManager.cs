@@ -9,7 +9,8 @@ public class PopupManager
         None,
         Stars,
         Medals,
-        Purchase
+        Purchase,
+        Prefab
     }
 
     //Var to identify if rewards popup is being shown.
@@ -76,7 +77,7 @@ public class PopupManager
 		return popupIAP;
 	}
 
-	public static GameObject PopUp_Show_Loading(PopupManager.PopupCallback pCallback)
+	public static GameObject PopUp_Show_Loading(PopupManager.PopupCallback pCallback = null)
     {
 		// Input stays off from here on; this method never turns it back on, so the caller or
 		// pCallback has to do it once loading is done.

@@ -1,0 +1,169 @@
+// Stand-in for the Unity engine's Application, Debug, Input, Screen and SystemInfo.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
+		WindowsEditor = 7, IPhonePlayer = 8, Android = 11
+	}
+
+	public enum SystemLanguage
+	{
+		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
+		Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
+		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
+		Ukrainian, Vietnamese, Unknown
+	}
+
+	public static class Application
+	{
+		internal static string persistentDataPathValue = System.IO.Path.GetTempPath();
+		internal static string loadedLevelNameValue = "";
+		internal static int loadedLevelValue = -1;
+
+		/// The desktop player this runs on: Unity 3 knows Windows and Mac OS players, so any other desktop is the Windows player.
+		public static RuntimePlatform platform
+		{
+			get { return RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.WindowsPlayer; }
+		}
+
+		public static bool isEditor { get { return false; } }
+
+		public static string persistentDataPath { get { return persistentDataPathValue; } }
+
+		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
+
+		public static string loadedLevelName { get { return loadedLevelNameValue; } }
+
+		public static int loadedLevel { get { return loadedLevelValue; } }
+
+		public static bool isLoadingLevel { get { return Player.IsLoadingLevel; } }
+
+		/// Stand-in only: what Application.systemLanguage answers.
+		public static SystemLanguage systemLanguageValue = SystemLanguage.English;
+
+		public static SystemLanguage systemLanguage { get { return systemLanguageValue; } }
+
+		public static void LoadLevel(string name) { Player.LoadLevel(name); }
+
+		public static void Quit() { Player.Quit(); }
+
+		public static void OpenURL(string url)
+		{
+			Player.OpenedURLs.Add(url);
+			Debug.Log("OpenURL: " + url);
+		}
+	}
+
+	public static class Debug
+	{
+		public static bool isDebugBuild { get { return true; } }
+		public static void Log(object message) { Console.WriteLine(message); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
+		public static void LogError(object message, Object context) { LogError(message); }
+
+		public static void LogException(Exception e)
+		{
+			Player.Errors.Add(e);
+			Console.WriteLine("Exception: " + e);
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void Break() { }
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+
+	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, F13, F14, F15, Menu = 319
+	}
+
+	public struct Touch
+	{
+		public int fingerId;
+		public Vector2 position;
+		public Vector2 deltaPosition;
+		public float deltaTime;
+		public int tapCount;
+		public TouchPhase phase;
+	}
+
+	public static class Input
+	{
+		private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+		private static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
+
+		/// Stand-in only: the touches, mouse, acceleration and orientation the host or a test sets.
+		public static Touch[] touchesValue = new Touch[0];
+		public static Vector3 mousePositionValue;
+		public static bool[] mouseButtons = new bool[3];
+		public static Vector3 accelerationValue = new Vector3(0, -1, 0);
+		public static DeviceOrientation deviceOrientationValue = DeviceOrientation.Portrait;
+
+		/// Stand-in only: presses a key for the next frame's GetKeyDown.
+		public static void PressKey(KeyCode key) { keysDown.Add(key); keysHeld.Add(key); }
+
+		/// Stand-in only: lets go of every key.
+		public static void ReleaseKeys() { keysDown.Clear(); keysHeld.Clear(); }
+
+		internal static void Reset()
+		{
+			ReleaseKeys();
+			touchesValue = new Touch[0];
+			mousePositionValue = Vector3.zero;
+			mouseButtons = new bool[3];
+			accelerationValue = new Vector3(0, -1, 0);
+			deviceOrientationValue = DeviceOrientation.Portrait;
+		}
+
+		internal static void EndFrame() { keysDown.Clear(); }
+
+		public static Touch[] touches { get { return (Touch[])touchesValue.Clone(); } }
+		public static int touchCount { get { return touchesValue.Length; } }
+		public static Touch GetTouch(int index) { return touchesValue[index]; }
+		public static Vector3 mousePosition { get { return mousePositionValue; } }
+		public static bool GetMouseButton(int button) { return mouseButtons[button]; }
+		public static bool GetMouseButtonDown(int button) { return mouseButtons[button]; }
+		public static bool GetMouseButtonUp(int button) { return false; }
+		public static Vector3 acceleration { get { return accelerationValue; } }
+		public static DeviceOrientation deviceOrientation { get { return deviceOrientationValue; } }
+		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool multiTouchEnabled { get; set; }
+	}
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 320;
+		public static int height { get; set; } = 480;
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+		public static bool autorotateToPortrait { get; set; }
+		public static bool autorotateToPortraitUpsideDown { get; set; }
+		public static bool autorotateToLandscapeLeft { get; set; }
+		public static bool autorotateToLandscapeRight { get; set; }
+		public static int sleepTimeout { get; set; }
+	}
+
+	public static class SystemInfo
+	{
+		public static string deviceModel { get { return "Desktop"; } }
+		public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
+		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
+	}
+}

@@ -1,0 +1,362 @@
+// Stand-in for the Unity engine's rendering, physics, audio and animation components: they hold state only.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public bool castShadows;
+		public bool receiveShadows;
+		[SerializeField] private Material[] materials_ = new Material[0];
+		[NonSerialized] private bool ownMaterial;
+
+		public Material sharedMaterial
+		{
+			get { return materials_.Length > 0 ? materials_[0] : null; }
+			set { materials_ = new[] { value }; ownMaterial = false; }
+		}
+
+		/// As in Unity, the first read gives this renderer its own copy of the shared material.
+		public Material material
+		{
+			get
+			{
+				if (!ownMaterial && sharedMaterial != null)
+				{
+					materials_[0] = new Material(sharedMaterial) { name = sharedMaterial.name + " (Instance)" };
+					ownMaterial = true;
+				}
+				return sharedMaterial;
+			}
+			set { materials_ = new[] { value }; ownMaterial = true; }
+		}
+
+		public Material[] sharedMaterials { get { return (Material[])materials_.Clone(); } set { materials_ = (Material[])value.Clone(); } }
+
+		public Material[] materials { get { return (Material[])materials_.Clone(); } set { materials_ = (Material[])value.Clone(); ownMaterial = true; } }
+
+		/// A unit box around the object, scaled as it is.
+		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+
+		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Mesh sharedMesh;
+	}
+
+	public class MeshFilter : Component
+	{
+		public Mesh sharedMesh;
+		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+	}
+
+	public class Mesh : Object
+	{
+		public Vector3[] vertices = new Vector3[0];
+		public Vector2[] uv = new Vector2[0];
+		public int[] triangles = new int[0];
+		public Color[] colors = new Color[0];
+		public Vector3[] normals = new Vector3[0];
+		public int subMeshCount = 1;
+		public Bounds bounds;
+
+		public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; colors = new Color[0]; }
+		public void RecalculateBounds() { }
+		public void RecalculateNormals() { }
+
+		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
+		{
+			List<Vector3> v = new List<Vector3>();
+			foreach (CombineInstance c in combine)
+			{
+				if (c.mesh != null) v.AddRange(c.mesh.vertices);
+			}
+			vertices = v.ToArray();
+		}
+	}
+
+	public struct CombineInstance
+	{
+		public Mesh mesh;
+		public int subMeshIndex;
+		public Matrix4x4 transform;
+	}
+
+	public struct Matrix4x4 { }
+
+	public class Collider : Component
+	{
+		public bool enabled = true;
+		public bool isTrigger;
+		public PhysicMaterial material;
+		public PhysicMaterial sharedMaterial;
+		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
+		public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+		public bool Raycast(Ray ray, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public Vector3 size = Vector3.one;
+		public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
+
+		public override Bounds bounds
+		{
+			get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(transform.lossyScale, size)); }
+		}
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public float radius = 0.5f;
+	}
+
+	public class MeshCollider : Collider
+	{
+		public Mesh sharedMesh;
+	}
+
+	public class Collision
+	{
+		public Collider collider;
+		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
+		public Vector3 relativeVelocity;
+		public ContactPoint[] contacts = new ContactPoint[0];
+	}
+
+	public struct ContactPoint
+	{
+		public Vector3 point;
+		public Vector3 normal;
+		public Collider thisCollider;
+		public Collider otherCollider;
+	}
+
+	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+
+	[Flags]
+	public enum RigidbodyConstraints
+	{
+		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
+		FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+	}
+
+	/// Physics does not simulate: a rigidbody holds its values.
+	public class Rigidbody : Component
+	{
+		public Vector3 velocity;
+		public Vector3 angularVelocity;
+		public float mass = 1f;
+		public float drag;
+		public float angularDrag = 0.05f;
+		public bool useGravity = true;
+		public bool isKinematic;
+		public bool freezeRotation;
+		public RigidbodyInterpolation interpolation;
+		public RigidbodyConstraints constraints;
+
+		public void AddForce(Vector3 force) { }
+		public void AddForce(Vector3 force, ForceMode mode) { }
+		public void AddTorque(Vector3 torque) { }
+		public void Sleep() { }
+		public void WakeUp() { }
+	}
+
+	/// Physics does not simulate: casts hit nothing.
+	public static class Physics
+	{
+		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+
+		public static bool Raycast(Ray ray, out RaycastHit hit) { hit = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask) { hit = new RaycastHit(); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask) { hit = new RaycastHit(); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
+		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return new RaycastHit[0]; }
+		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance, int layerMask) { return new RaycastHit[0]; }
+		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance, int layerMask) { return new RaycastHit[0]; }
+	}
+
+	public class Camera : Behaviour
+	{
+		public float orthographicSize = 5f;
+		public bool orthographic;
+		public float fieldOfView = 60f;
+		public float nearClipPlane = 0.3f;
+		public float farClipPlane = 1000f;
+		public float depth;
+		public int cullingMask = -1;
+		public Color backgroundColor;
+		public Rect rect = new Rect(0, 0, 1, 1);
+
+		public static Camera main
+		{
+			get
+			{
+				foreach (GameObject go in GameObject.FindGameObjectsWithTag("MainCamera"))
+				{
+					Camera c = go.GetComponent<Camera>();
+					if (c != null && c.enabled) return c;
+				}
+				return null;
+			}
+		}
+
+		public static Camera[] allCameras { get { return Array.ConvertAll(FindObjectsOfType(typeof(Camera)), o => (Camera)o); } }
+
+		private float HalfHeight { get { return orthographic ? orthographicSize : 5f; } }
+
+		/// An orthographic mapping of the screen onto the plane in front of the camera.
+		public Vector3 ScreenToWorldPoint(Vector3 p)
+		{
+			float h = HalfHeight, w = h * Screen.width / Screen.height;
+			Vector3 local = new Vector3((p.x / Screen.width * 2f - 1f) * w, (p.y / Screen.height * 2f - 1f) * h, p.z);
+			return transform.position + transform.rotation * local;
+		}
+
+		public Vector3 WorldToScreenPoint(Vector3 p)
+		{
+			float h = HalfHeight, w = h * Screen.width / Screen.height;
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+			return new Vector3((local.x / w + 1f) * 0.5f * Screen.width, (local.y / h + 1f) * 0.5f * Screen.height, local.z);
+		}
+
+		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
+
+		public Vector3 WorldToViewportPoint(Vector3 p)
+		{
+			Vector3 s = WorldToScreenPoint(p);
+			return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
+		}
+
+		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0)), transform.forward); }
+	}
+
+	public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
+
+	public class AudioListener : Behaviour
+	{
+		public AudioVelocityUpdateMode velocityUpdateMode;
+		public static float volume { get; set; } = 1f;
+		public static bool pause { get; set; }
+	}
+
+	/// Audio holds state only: a clip plays for its length, which is 0 for the blank clips.
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		public bool mute;
+		public bool playOnAwake = true;
+		public bool ignoreListenerVolume;
+		public float panLevel;
+		public float minDistance = 1f;
+		public float maxDistance = 500f;
+		public int priority = 128;
+		private bool playing;
+		private bool paused;
+		private float startedAt;
+
+		public float time { get { return playing ? Time.time - startedAt : 0f; } set { } }
+		public int timeSamples { get; set; }
+
+		public bool isPlaying
+		{
+			get
+			{
+				if (playing && !paused && !loop && (clip == null || Time.time - startedAt >= clip.length)) playing = false;
+				return playing && !paused;
+			}
+		}
+
+		public void Play() { playing = true; paused = false; startedAt = Time.time; }
+		public void Play(ulong delay) { Play(); }
+		public void Stop() { playing = false; paused = false; }
+		public void Pause() { if (playing) paused = true; }
+		public void PlayOneShot(AudioClip c) { }
+		public void PlayOneShot(AudioClip c, float volumeScale) { }
+	}
+
+	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+
+	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
+
+	public class AnimationState
+	{
+		public string name;
+		public AnimationClip clip;
+		public float speed = 1f;
+		public float time;
+		public float normalizedTime;
+		public float weight;
+		public bool enabled;
+		public int layer;
+		public WrapMode wrapMode;
+		public AnimationBlendMode blendMode;
+		public float length { get { return clip != null ? clip.length : 0f; } }
+	}
+
+	/// Animation holds state only.
+	public class Animation : Behaviour, IEnumerable
+	{
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		public WrapMode wrapMode;
+		private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		private string playingName;
+
+		public AnimationState this[string name]
+		{
+			get
+			{
+				if (!states.TryGetValue(name, out AnimationState s))
+				{
+					s = new AnimationState { name = name };
+					states[name] = s;
+				}
+				return s;
+			}
+		}
+
+		public bool isPlaying { get { return playingName != null; } }
+
+		public bool IsPlaying(string name) { return playingName == name; }
+
+		public bool Play() { playingName = clip != null ? clip.name : ""; return true; }
+		public bool Play(string name) { playingName = name; this[name].enabled = true; return true; }
+		public bool Play(string name, PlayMode mode) { return Play(name); }
+		public void CrossFade(string name) { Play(name); }
+		public void CrossFade(string name, float fadeLength) { Play(name); }
+		public void CrossFade(string name, float fadeLength, PlayMode mode) { Play(name); }
+		public AnimationState PlayQueued(string name, QueueMode mode) { Play(name); return this[name]; }
+		public void Blend(string name, float targetWeight = 1f, float fadeLength = 0.3f) { this[name].weight = targetWeight; }
+		public void Stop() { playingName = null; }
+		public void Stop(string name) { if (playingName == name) playingName = null; }
+		public void Sample() { }
+		public void AddClip(AnimationClip c, string name) { this[name].clip = c; }
+		public AnimationClip GetClip(string name) { return states.TryGetValue(name, out AnimationState s) ? s.clip : null; }
+		public int GetClipCount() { return states.Count; }
+		public IEnumerator GetEnumerator() { return new List<AnimationState>(states.Values).GetEnumerator(); }
+	}
+}
