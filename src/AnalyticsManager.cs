@@ -83,8 +83,8 @@ public class AnalyticsManager {
     
     /* Private variables */
 
-    static string[] LEVEL_TYPE_NAMES = { "Standard", "Rampage", "Puzzle", "Endless Rampage Lane", "Endless Express Lane", "Endless Power Surge" };
-    static string[] LEVEL_TYPE_ABBREVIATIONS = { "STD", "RAM", "PUZ", "ENR", "ULB", "POS" };
+    static string[] LEVEL_TYPE_NAMES = { "Standard", "Rampage", "Puzzle", "Endless Express Lane", "Endless Rampage Lane", "Endless Power Surge" };
+    static string[] LEVEL_TYPE_ABBREVIATIONS = { "STD", "RAM", "PUZ", "ULB", "ENR", "POS" };
     static string[] LEVEL_END_NAMES = { "Next Level", "Level End", "In Play" };
     static string[] LEVEL_ENDTYPE_NAMES = { "Normal", "Exit App", "Suspend App" };
     static string[] STATE_NAMES = { "Start", "Quit", "Suspend", "Main Menu", "Customize", "Credits", "Aisle Select", "Level Select", "Level" };

@@ -217,6 +217,7 @@ public abstract class BAG_BaseMode : MonoBehaviour {
 
         //Do our setup tasks
         Managers.Grouping.SetGroupingsEnabled(groupingsEnabled);
+        Managers.Grouping.ResetAll();
 
         //Do our custom user set up code
         Initialize();

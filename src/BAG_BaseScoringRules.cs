@@ -226,6 +226,19 @@ public class BAG_BaseScoringRules : MonoBehaviour
 		superSpeedBaggerList.Enqueue(evtGroceryAdded);
 
 		GroceryAdded(evtGroceryAdded.groceryData);
+
+		// A full queue whose items were all added within its time limit earns its bonus, and then
+		// starts again.
+		if (speedBaggerList.Count == SpeedBaggerItemCount && evtGroceryAdded.timeAdded - speedBaggerList.Peek().timeAdded <= SpeedBaggerTimeLimit)
+		{
+			SpeedBagger(evtGroceryAdded.groceryData);
+			speedBaggerList.Clear();
+		}
+		if (superSpeedBaggerList.Count == SuperSpeedBaggerItemCount && evtGroceryAdded.timeAdded - superSpeedBaggerList.Peek().timeAdded <= SuperSpeedBaggerTimeLimit)
+		{
+			SuperSpeedBagger(evtGroceryAdded.groceryData);
+			superSpeedBaggerList.Clear();
+		}
 	}
 
 	private void OnGroceryBroken(EventBase evtBase)

@@ -15,6 +15,7 @@ public class BAG_FragilityTimer : MonoBehaviour
 	
 	private bool timerStarted;
 	private bool timerCancelled;
+	private bool timerPaused;
 
 	private AudioClip timerSound;
 	/// <summary>
@@ -83,11 +84,12 @@ public class BAG_FragilityTimer : MonoBehaviour
 	
 	public void PauseTimer()
 	{
+		timerPaused = true;
 	}
 	
 	public void ResumeTimer()
 	{
-		
+		timerPaused = false;
 	}
 	
 	public void CancelTimer()
@@ -104,7 +106,10 @@ public class BAG_FragilityTimer : MonoBehaviour
 		// these cases nothing breaks.
 		while(timerValue > 0 && ! timerCancelled && caller != null && Managers.Game.currentShift.gameplayState != GameplayState.RESULTS)
 		{
-			timerValue -= Time.deltaTime;
+			if(!timerPaused)
+			{
+				timerValue -= Time.deltaTime;
+			}
 			float timerValueCeil = Mathf.Ceil(timerValue);
 			
 			// Shows whole seconds rounded up, so 2.3 shows as 3 and 0 is never shown.

@@ -149,6 +149,7 @@ public class BAG_Intro : MonoBehaviour {
 		
 		playButton.SetInputDelegate(PlayButtonDelegate);
 		levelSelectButton.SetInputDelegate(LevelSelectButtonDelegate);
+		Managers.EZGUI.AddMouseTouchPtrListener(OnTouchDelegate);
 
 		GetComponent<UIPanel>().BringIn();
 

@@ -119,6 +119,7 @@ public class BAG_Paused : MonoBehaviour {
 		// The back button leaves for level select and the third handler resumes; Hide and Resume
 		// restore the level's own bindings.
 		DeviceManager.Android_Buttons_Set(LevelSelect, null, Resume);
+		Managers.EZGUI.AddMouseTouchPtrListener(OnTouchDelegate);
 		Managers.Gui.SetPanelOverlay(new Color(0f,0f,0f,0.8f));
 		transform.position = new Vector3(0f, 0f, -16f);
 		

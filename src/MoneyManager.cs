@@ -146,9 +146,14 @@ public class MoneyManager
 				}
 				else
 				{
-					MoneyManagerSkyNet.Purchase(pProduct);
-					MoneyManagerStoreKit.Purchase(pProduct);
-					MoneyManagerGoogle.Purchase(pProduct, false);
+					// Only this build's store takes the purchase; Google answers failure for a build
+					// with no store of its own.
+					if (BuildSettings.BuildTarget == HVBuildTarget.SkyNet)
+						MoneyManagerSkyNet.Purchase(pProduct);
+					else if (BuildSettings.BuildTarget == HVBuildTarget.iPhone || BuildSettings.BuildTarget == HVBuildTarget.iOSUniversal)
+						MoneyManagerStoreKit.Purchase(pProduct);
+					else
+						MoneyManagerGoogle.Purchase(pProduct, false);
 				}
 			}
 		}
