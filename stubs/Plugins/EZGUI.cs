@@ -28,6 +28,7 @@ public interface IUIListObject : IUIObject
 }
 
 /// A sprite holds its colour, size, texture, frame and hidden state.
+[RequireComponent(typeof(MeshRenderer))]
 public class SpriteRoot : MonoBehaviour
 {
 	public enum ANCHOR_METHOD { UPPER_LEFT, UPPER_CENTER, UPPER_RIGHT, MIDDLE_LEFT, MIDDLE_CENTER, MIDDLE_RIGHT, BOTTOM_LEFT, BOTTOM_CENTER, BOTTOM_RIGHT, TEXTURE_OFFSET }
@@ -172,6 +173,7 @@ public class UIScrollList : MonoBehaviour
 	public void RemoveItemSnappedDelegate(ItemSnappedDelegate del) { snapped -= del; }
 }
 
+[RequireComponent(typeof(MeshRenderer))]
 public class SpriteText : MonoBehaviour
 {
 	public enum Anchor_Pos { Upper_Left, Upper_Center, Upper_Right, Middle_Left, Middle_Center, Middle_Right, Lower_Left, Lower_Center, Lower_Right }

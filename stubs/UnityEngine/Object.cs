@@ -171,6 +171,10 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				if (GetComponent(r.type) == null) AddComponent(r.type);
+			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObjectValue = this;
 			components.Add(c);
@@ -349,7 +353,11 @@ namespace UnityEngine
 	public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
+	public class RequireComponent : Attribute
+	{
+		internal readonly Type type;
+		public RequireComponent(Type type) { this.type = type; }
+	}
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public class ExecuteInEditMode : Attribute { }

@@ -1,0 +1,55 @@
+using System;
+using UnityEngine;
+
+/// Places the objects that a level or frontend scene would hold, with the fields the scene sets.
+public static class SceneObjects
+{
+	/// An inactive object with the components; the caller sets their fields, then activates it as a scene load would.
+	public static GameObject Inactive(string name, params Type[] components)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	/// A grocery piece of width x height cells, its lower left corner at the position.
+	public static BAG_Grocery Grocery(GroceryType type, int width, int height, Vector3 position, params Type[] components)
+	{
+		GameObject go = Inactive(type.ToString(), components);
+		go.transform.position = position;
+		GameObject placement = new GameObject("Collision_Placement");
+		placement.transform.parent = go.transform;
+		placement.transform.localPosition = Vector3.zero;
+		BoxCollider box = placement.AddComponent<BoxCollider>();
+		box.center = new Vector3(width / 2f, height / 2f, 0f);
+		box.size = new Vector3(width, height, 1f);
+		BAG_Grocery grocery = go.AddComponent<BAG_Grocery>();
+		grocery.groceryData = new GroceryData { groceryType = type };
+		go.SetActive(true);
+		return grocery;
+	}
+
+	/// A level's mode object with its rules and star goal, woken as the level scene loads; its Start
+	/// (environment, bag, HUD, intro) is left to the tests that place those too.
+	public static T Level<T>(Type rules, BAG_StarGoal starGoal) where T : BAG_BaseMode
+	{
+		GameObject go = Inactive("Shift", typeof(BAG_ConveyorSettings), rules, typeof(T));
+		T mode = go.GetComponent<T>();
+		mode.enabled = false;
+		mode.endConditions = new GameObject[0];
+		mode.starGoal = starGoal;
+		go.SetActive(true);
+		mode.scoringRules.SetStarMode(starGoal);
+		return mode;
+	}
+
+	public static BAG_GoalScore ScoreGoal(float one, float two, float three)
+	{
+		BAG_GoalScore goal = new GameObject("Goals").AddComponent<BAG_GoalScore>();
+		goal.oneStarThreshold = one;
+		goal.twoStarThreshold = two;
+		goal.threeStarThreshold = three;
+		return goal;
+	}
+}
