@@ -2,7 +2,8 @@ using UnityEngine;
 
 public static class ServerUtils
 {
-	private const string SERVER_URL = "http://203.0.113.10";
+	// The server's address comes from the debug settings, so a run can point it elsewhere.
+	private static string SERVER_URL { get { return Settings.Debug.serverURL; } }
 	
 	public static void TextFile_Save(string pFileName, string pData)
 	{
@@ -12,7 +13,7 @@ public static class ServerUtils
 		form.AddField("xData", pData);
 		
 		WWW www = new WWW(SERVER_URL + "/_process/textfile_save.php", form);
-		while(!www.isDone && www.error != null) { }
+		while(!www.isDone && www.error == null) { }
 		if(www.error != null)
 		{
 			Debug.Log(">>> WWW Error: " + www.error);
@@ -25,7 +26,7 @@ public static class ServerUtils
 		
 		// The file name is URL-escaped as ASCII before it goes into the query string.
 		WWW www = new WWW(SERVER_URL + "/_process/textfile_get.php?xFileName=" + WWW.EscapeURL(pFileName, System.Text.Encoding.ASCII));
-		while(!www.isDone && www.error != null) { }
+		while(!www.isDone && www.error == null) { }
 		if(www.error != null)
 		{
 			Debug.Log(">>> WWW Error: " + www.error);
