@@ -12,6 +12,7 @@ public abstract class PlayerTest : IDisposable
 	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "bag-tests-" + Guid.NewGuid().ToString("N"));
 	private readonly HVBuildVariant variant = BuildSettings.BuildVariant;
 	private readonly HVBuildTarget target = BuildSettings.BuildTarget;
+	private readonly HVBuildAdvertising advertising = BuildSettings.BuildAdvertising;
 
 	protected PlayerTest()
 	{
@@ -30,6 +31,7 @@ public abstract class PlayerTest : IDisposable
 	{
 		BuildSettings.BuildVariant = variant;
 		BuildSettings.BuildTarget = target;
+		BuildSettings.BuildAdvertising = advertising;
 		// A quit leaves the managers shut down for good; the next test's game starts afresh.
 		typeof(Managers).GetField("shuttingDown", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
 		Player.Reset();

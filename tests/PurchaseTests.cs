@@ -4,6 +4,22 @@ using Xunit;
 public class PurchaseTests : PlayerTest
 {
 	[Fact]
+	public void AnUnpaidPurchaseUnlocksNothing()
+	{
+		StartManagers();
+		Player.RunFrames(2);
+		bool? answer = null;
+
+		MoneyManager.Purchase(MoneyManager.Product.Rampage, (product, success) => answer = success);
+		Assert.NotNull(GameObject.Find("ProcessingIcon(Clone)"));
+		Player.RunFrames(2);
+
+		Assert.False(answer);
+		Assert.False(Managers.Game.shiftPacks[1].IsUnlocked());
+		Assert.Null(GameObject.Find("ProcessingIcon(Clone)"));
+	}
+
+	[Fact]
 	public void APurchaseIsAnsweredByThisBuildsStoreOnly()
 	{
 		StartManagers();

@@ -262,6 +262,7 @@ public class EZTransition
 	{
 		this.end = end;
 		endFrame = Time.frameCount + 1;
+		EZAnimator.Ensure();
 		EZAnimator.transitions.Add(this);
 	}
 
@@ -297,9 +298,10 @@ public class UIPanelBase : MonoBehaviour
 
 	public void AddTempTransitionDelegate(TransitionCompleteDelegate del) { tempDelegates += del; }
 
+	/// A dismissed (inactive) panel comes back whole; an active one keeps its children as they are.
 	public virtual void BringIn()
 	{
-		gameObject.SetActiveRecursively(true);
+		if (!gameObject.activeSelf) gameObject.SetActiveRecursively(true);
 		EZTransition t = null;
 		t = bringIn = new EZTransition(() => Ended(t));
 	}

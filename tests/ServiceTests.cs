@@ -1,0 +1,135 @@
+using UnityEngine;
+using Xunit;
+
+public class ServiceTests : PlayerTest
+{
+	[Fact]
+	public void BannersShowAndHideAndNoInterstitialIsEverShown()
+	{
+		BuildSettings.BuildAdvertising = HVBuildAdvertising.MobClix;
+		StartManagers();
+		Assert.True(MobclixAndroid.bannerCreated);
+		Assert.True(MobclixAndroid.bannerHidden);
+
+		AdvertManager.Banner_Show(AdvertManager.BannerAdType.CenterBottom);
+		Assert.False(MobclixAndroid.bannerHidden);
+		AdvertManager.Banner_Interrupt();
+		Assert.True(MobclixAndroid.bannerHidden);
+		AdvertManager.Banner_Resume();
+		Assert.False(MobclixAndroid.bannerHidden);
+		AdvertManager.Banner_Hide();
+		Assert.True(MobclixAndroid.bannerHidden);
+
+		for (int i = 0; i < 2; i++)
+		{
+			IEnumeratorRunner.Run(AdvertManager.Interstitial_Show_Coroutine());
+			Player.RunFrames(20);
+			Assert.Equal("BAG_Startup", Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
+	public void ASessionAScreenAndALevelReachTheAnalyticsService()
+	{
+		StartManagers();
+		Assert.NotNull(FlurryAndroid.sessionKey);
+		FlurryAndroid.events.Clear();
+
+		AnalyticsManager.State_Set(AnalyticsManager.AnalyticsState.MainMenu);
+		ShiftData shift = Managers.Game.shiftPacks[0].shifts[2];
+		AnalyticsManager.Level_Start(shift, LevelType.Standard);
+		AnalyticsManager.Level_Finish(shift, LevelFailType.None, 120, 2, 0, 1, "MILK");
+
+		Assert.True(Player.RunUntil(() => FlurryAndroid.events.Exists(e => e.StartsWith("Level : Success")), 1000));
+		Assert.Contains("State : Enter : Main Menu", FlurryAndroid.events);
+		Assert.Contains("Level : Start : 00 STD 002", FlurryAndroid.events);
+	}
+
+	[Fact]
+	public void TheRatePromptWaitsForItsTimeAndSessionsAndItsButtonOpensTheStore()
+	{
+		StartManagers();
+		Managers.Profile.Analytics_SaveOnQuit(1.5f * 3600f);
+		Assert.False(RatingManager.Process(true, false, false, null));
+		Assert.Null(PopupManager.popupGeneric);
+
+		for (int i = 0; i < 7; i++) Managers.Profile.Analytics_SaveOnQuit(0f);
+		Assert.False(RatingManager.Process(false, false, false, null));
+		Assert.True(RatingManager.Process(true, false, false, null));
+		BAG_GenericPopup popup = PopupManager.popupGeneric;
+		Assert.Equal("Would you rate it?", popup.messageLabel.Text);
+
+		Player.RunFrame();
+		popup.goButton.Tap();
+		Assert.Contains("market://details?id=com.garsania.bagit", Player.OpenedURLs);
+		Assert.Equal(RatingManager.RatingState.Rated, Managers.Profile.Rating_State_Get());
+	}
+
+	[Fact]
+	public void OnADesktopPlayerNoSocialPlatformTakesScores()
+	{
+		StartManagers();
+		Assert.Equal(SocialGamingManager.SocialPlatform.None, SocialGamingManager.PrimaryPlatform);
+		for (int i = 0; i < 7; i++) Assert.Equal(string.Empty, SocialGamingManager.Leaderboards_IDFromPackIndex(i));
+		SocialGamingManager.Leaderboards_ReportScore_Stars(12);
+		Assert.Empty(OpenFeintFacade.SubmittedScores);
+	}
+
+	[Fact]
+	public void TheLiteBannerShowsAndHidesAndLinksToThePaidVersion()
+	{
+		BuildSettings.BuildVariant = HVBuildVariant.Lite;
+		StartManagers();
+		LiteManager.Banner_Show(false, LiteManager.LiteBannerDelegate_Pause);
+		GameObject banner = GameObject.Find("Lite_Banner(Clone)");
+		float hidden = banner.transform.position.y;
+		System.Threading.Thread.Sleep(600);
+		Player.RunFrame();
+		Assert.Equal(hidden + 4f, banner.transform.position.y, 3);
+
+		banner.GetComponent<UIButton3D>().Tap();
+		Assert.Contains("market://details?id=YOUR_PACKAGE_NAME", Player.OpenedURLs);
+
+		LiteManager.Banner_Hide(true);
+		System.Threading.Thread.Sleep(50);
+		Player.RunFrame();
+		Assert.Equal(hidden, banner.transform.position.y, 3);
+
+		BuildSettings.BuildTarget = HVBuildTarget.Amazon;
+		LiteManager.LinkToPaidVersion();
+		Assert.Contains("http://www.amazon.com/gp/mas/dl/android?p=YOUR_PACKAGE_NAME", Player.OpenedURLs);
+	}
+
+	[Fact]
+	public void EachWebLinkOpensItsPage()
+	{
+		WWWManager.Trailer_Show();
+		WWWManager.Feedback_Show();
+		WWWManager.FeedbackLevel_Show("Shift 1-1");
+		WWWManager.Referral_Show();
+		WWWManager.GarsaNia_Show();
+		WWWManager.Facebook_Show();
+		WWWManager.Twitter_Show();
+		WWWManager.OpenNookStore();
+		WWWManager.OpenSamsungStore();
+		WWWManager.OpenTMobileStore();
+		WWWManager.OpenFuhuStore();
+		WWWManager.OpenStore("http://store.example.com/x");
+
+		Assert.Equal(new[] {
+			"http://www.example.com/trailer", "http://www.example.com/feedback", "http://www.example.com/feedback?level=Shift%201-1",
+			"http://www.example.com/referral", "http://www.example.com/", "http://www.facebook.example.com/", "http://twitter.example.com/",
+			"http://store.example.com/nook/com.example.bagit.android", "http://store.example.com/samsung/com.example.bagit.android",
+			"http://store.example.com/tmobile/com.example.bagit.android", "http://store.example.com/fuhu/com.example.bagit.android",
+			"http://store.example.com/x" }, Player.OpenedURLs);
+	}
+
+	/// Runs a coroutine of a static class on a plain object, as a caller's MonoBehaviour would.
+	private class IEnumeratorRunner : MonoBehaviour
+	{
+		public static void Run(System.Collections.IEnumerator routine)
+		{
+			new GameObject("Runner").AddComponent<IEnumeratorRunner>().StartCoroutine(routine);
+		}
+	}
+}
