@@ -24,7 +24,7 @@ public class PopupTests : PlayerTest
 		Player.RunFrames(2);
 		Assert.True(closed);
 		Assert.True(popup == null);
-		Assert.Null(PopupManager.popupGeneric);
+		Assert.True(PopupManager.popupGeneric == null);
 
 		// A button with no label is hidden.
 		BAG_GenericPopup next = PopupManager.PopUp_Show_Generic("Note", null, Vector3.one, "", "OK", "", null, null, p => pressed = "ok", null);
@@ -49,7 +49,7 @@ public class PopupTests : PlayerTest
 		reward.goButton.Tap();
 		Assert.Equal("go", pressed);
 		Player.RunFrames(2);
-		Assert.Null(PopupManager.popupReward);
+		Assert.True(PopupManager.popupReward == null);
 
 		BAG_IAPPopup iap = PopupManager.Popup_Show_IAP("Buy", "Unlock the game?", "Not now", "Buy", null, null, p => pressed = "left", p => pressed = "right");
 		Assert.Same(iap, PopupManager.Popup_Show_IAP("x", "y", "a", "b", null, null, null, null));
@@ -58,7 +58,7 @@ public class PopupTests : PlayerTest
 		iap.rightButton.Tap();
 		Assert.Equal("right", pressed);
 		Player.RunFrames(2);
-		Assert.Null(PopupManager.popupIAP);
+		Assert.True(PopupManager.popupIAP == null);
 	}
 
 	[Fact]

@@ -51,7 +51,7 @@ public class ServiceTests : PlayerTest
 		StartManagers();
 		Managers.Profile.Analytics_SaveOnQuit(1.5f * 3600f);
 		Assert.False(RatingManager.Process(true, false, false, null));
-		Assert.Null(PopupManager.popupGeneric);
+		Assert.True(PopupManager.popupGeneric == null);
 
 		for (int i = 0; i < 7; i++) Managers.Profile.Analytics_SaveOnQuit(0f);
 		Assert.False(RatingManager.Process(false, false, false, null));
