@@ -5,6 +5,12 @@ using UnityEngine;
 public static class SceneObjects
 {
 	/// An inactive object with the components; the caller sets their fields, then activates it as a scene load would.
+	/// Places the objects of a scene file from tests/Scenes, as the scene's load would.
+	public static GameObject Place(string sceneFile)
+	{
+		return (GameObject)UnityEngine.Object.Instantiate(Player.LoadPrefab(System.IO.Path.Combine(AppContext.BaseDirectory, "Scenes", sceneFile)));
+	}
+
 	public static GameObject Inactive(string name, params Type[] components)
 	{
 		GameObject go = new GameObject(name);

@@ -75,7 +75,7 @@ namespace UnityEngine
 		private static bool Serializable(Type t)
 		{
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
-			if (t.IsArray) return Serializable(t.GetElementType());
+			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
 			if (typeof(Delegate).IsAssignableFrom(t)) return false;
 			if (t.IsValueType) return true;
@@ -125,6 +125,45 @@ namespace UnityEngine
 			internal static readonly ReferenceComparer Instance = new ReferenceComparer();
 			public bool Equals(Object a, Object b) { return ReferenceEquals(a, b); }
 			public int GetHashCode(Object o) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(o); }
+		}
+	}
+}
+
+namespace UnityEngine
+{
+	/// As Unity's serializer, gives a script's serialized fields of [Serializable] classes, lists,
+	/// arrays and strings a value instead of null.
+	internal static class SerializedDefaults
+	{
+		internal static void Fill(object target, int depth = 0)
+		{
+			if (depth > 7) return;
+			for (Type t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) continue;
+					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+					if (f.GetValue(target) != null) continue;
+					object value = Create(f.FieldType);
+					if (value == null) continue;
+					f.SetValue(target, value);
+					if (!(value is string) && !(value is IEnumerable)) Fill(value, depth + 1);
+				}
+			}
+		}
+
+		private static object Create(Type type)
+		{
+			if (type == typeof(string)) return "";
+			if (type.IsArray) return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+			if (type.IsClass && !type.IsAbstract && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false)
+				&& type.GetConstructor(Type.EmptyTypes) != null)
+			{
+				return Activator.CreateInstance(type);
+			}
+			return null;
 		}
 	}
 }

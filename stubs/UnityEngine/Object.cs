@@ -73,7 +73,10 @@ namespace UnityEngine
 					if (type.IsInstanceOfType(c)) found.Add(c);
 				}
 			}
-			return found.ToArray();
+			// As in Unity, the array is of the type asked for, so "as T[]" works on it.
+			Object[] typed = (Object[])Array.CreateInstance(type, found.Count);
+			for (int i = 0; i < found.Count; i++) typed[i] = found[i];
+			return typed;
 		}
 	}
 
@@ -176,6 +179,7 @@ namespace UnityEngine
 				if (GetComponent(r.type) == null) AddComponent(r.type);
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
+			SerializedDefaults.Fill(c);
 			c.gameObjectValue = this;
 			components.Add(c);
 			Player.ComponentAdded(c);

@@ -68,6 +68,9 @@ namespace UnityEngine
 			return go;
 		}
 
+		/// Loads a prefab file outside Resources (a test's scene objects or assets) as a prefab asset.
+		public static GameObject LoadPrefab(string file) { return Prefabs.LoadFile(file); }
+
 		public static void RunFrames(int count)
 		{
 			for (int i = 0; i < count && !HasQuit; i++) RunFrame();
