@@ -50,6 +50,11 @@ public static class SceneObjects
 		return mode;
 	}
 
+	public static T StarGoal<T>() where T : BAG_StarGoal
+	{
+		return new GameObject("Goals").AddComponent<T>();
+	}
+
 	public static BAG_GoalScore ScoreGoal(float one, float two, float three)
 	{
 		BAG_GoalScore goal = new GameObject("Goals").AddComponent<BAG_GoalScore>();
