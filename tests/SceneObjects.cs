@@ -11,6 +11,22 @@ public static class SceneObjects
 		return (GameObject)UnityEngine.Object.Instantiate(Player.LoadPrefab(System.IO.Path.Combine(AppContext.BaseDirectory, "Scenes", sceneFile)));
 	}
 
+	/// A copy of a test asset from tests/Scenes (a grocery prefab) at the position, as the spawner or a scene places one.
+	public static T Place<T>(string assetFile, Vector3 position) where T : Component
+	{
+		GameObject asset = Player.LoadPrefab(System.IO.Path.Combine(AppContext.BaseDirectory, "Scenes", assetFile));
+		return ((GameObject)UnityEngine.Object.Instantiate(asset, position, Quaternion.identity)).GetComponent<T>();
+	}
+
+	/// The level's HUD, set up hidden as BAG_BaseMode.SetupHUD does.
+	public static BAG_HUD Hud()
+	{
+		BAG_HUD hud = ((GameObject)UnityEngine.Object.Instantiate(Settings.Gui.hudPrefab)).GetComponent<BAG_HUD>();
+		Managers.Game.currentShift.hud = hud;
+		hud.HideHUD();
+		return hud;
+	}
+
 	public static GameObject Inactive(string name, params Type[] components)
 	{
 		GameObject go = new GameObject(name);

@@ -30,9 +30,7 @@ public class ScoringRuleTests : PlayerTest
 	/// A time limit with its timer bar on the (hidden) HUD, as a level in play shows it.
 	private static BAG_GoalTimeLimit TimeLimit()
 	{
-		BAG_HUD hud = ((GameObject)Object.Instantiate(Settings.Gui.hudPrefab)).GetComponent<BAG_HUD>();
-		Managers.Game.currentShift.hud = hud;
-		hud.HideHUD();
+		SceneObjects.Hud();
 		BAG_GoalTimeLimit limit = new GameObject("TimeLimit").AddComponent<BAG_GoalTimeLimit>();
 		limit.timeLimit = 60f;
 		limit.showTimer = true;

@@ -163,7 +163,7 @@ namespace UnityEngine
 			Collect(transform, all);
 			bool[] was = all.Select(g => g.activeInHierarchy).ToArray();
 			foreach (GameObject g in all) g.activeSelfValue = value;
-			for (int i = 0; i < all.Count; i++) Player.ActiveStateFrom(all[i], was[i]);
+			for (int i = 0; i < all.Count; i++) Player.ApplyActive(all[i], was[i], all[i].activeInHierarchy);
 		}
 
 		private static void Collect(Transform t, List<GameObject> into)

@@ -103,10 +103,11 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour mb in live) if (mb.started && Alive(mb)) Call(mb, "FixedUpdate", null);
 			foreach (MonoBehaviour mb in live) if (mb.started && Alive(mb)) Call(mb, "Update", null);
-			foreach (MonoBehaviour mb in Live())
+			// As in Unity, coroutines and invokes go on while a script is disabled, not while its object is inactive.
+			foreach (MonoBehaviour mb in Live(true))
 			{
 				mb.RunCoroutines();
-				if (Alive(mb)) mb.RunInvokes();
+				if (!mb.destroyed && mb.gameObject.activeInHierarchy) mb.RunInvokes();
 			}
 			foreach (MonoBehaviour mb in live) if (mb.started && Alive(mb)) Call(mb, "LateUpdate", null);
 			EndOfFrame();
@@ -171,7 +172,7 @@ namespace UnityEngine
 			return !mb.destroyed && mb.enabledValue && mb.gameObject != null && !mb.gameObject.destroyed && mb.gameObject.activeInHierarchy;
 		}
 
-		private static List<MonoBehaviour> Live()
+		private static List<MonoBehaviour> Live(bool includeDisabled = false)
 		{
 			List<MonoBehaviour> live = new List<MonoBehaviour>();
 			foreach (GameObject go in scene.ToArray())
@@ -179,7 +180,7 @@ namespace UnityEngine
 				if (go.destroyed || !go.activeInHierarchy) continue;
 				foreach (Component c in go.components.ToArray())
 				{
-					if (c is MonoBehaviour mb && mb.awakened && Alive(mb)) live.Add(mb);
+					if (c is MonoBehaviour mb && mb.awakened && (Alive(mb) || (includeDisabled && !mb.destroyed))) live.Add(mb);
 				}
 			}
 			return live;
