@@ -27,3 +27,67 @@ public class FragilityTests : PlayerTest
 		Assert.Empty(Player.Errors);
 	}
 }
+
+public class WeightTests : PlayerTest
+{
+	private BAG_SingleBagMode mode;
+	private Vector3 origin;
+	private int breaks;
+
+	private BAG_Grocery Bagged(string asset, float x, float y)
+	{
+		BAG_Grocery grocery = SceneObjects.Place<BAG_Grocery>(asset, origin + new Vector3(x, y, 0));
+		grocery.GotoState(GroceryState.RELEASED);
+		Managers.Events.FireEvent(new EventGroceryAdded(grocery.groceryData));
+		return grocery;
+	}
+
+	private BAG_Grocery EggsUnderMilk(int milks)
+	{
+		StartManagers();
+		mode = SceneObjects.Level<BAG_SingleBagMode>(typeof(BAG_SingleBagScoringHooks), SceneObjects.ScoreGoal(100, 200, 300));
+		mode.NewBag();
+		origin = mode.grid.transform.position;
+		Managers.Events.AddListener(e => breaks++, EventKind.EventGroceryBroken);
+		BAG_Grocery eggs = Bagged("Eggs.prefab", 0, 0);
+		for (int i = 0; i < milks; i++) Bagged("Milk.prefab", 0, 1 + 2 * i);
+		mode.gameplayState = GameplayState.PLACEMENT;
+		return eggs;
+	}
+
+	[Fact]
+	public void WeightAtTheBreakThresholdBreaksTheGroceryBelow()
+	{
+		// Three milks of weight 4 pass 12 down: past the eggs' 10, so they break at once.
+		BAG_Grocery eggs = EggsUnderMilk(3);
+		Player.RunFrames(3);
+		Assert.Equal(12f, eggs.fragility.weightFromAbove);
+		Assert.True(eggs.groceryData.isBroken);
+		Assert.Equal(1, breaks);
+		Assert.Empty(Player.Errors);
+	}
+
+	[Fact]
+	public void WeightPastTheStressThresholdBreaksWhenItsTimerRunsOut()
+	{
+		// Two milks pass 8: the stress line, not the break line.
+		BAG_Grocery eggs = EggsUnderMilk(2);
+		Player.RunFrames(3);
+		Assert.Equal(8f, eggs.fragility.weightFromAbove);
+		Assert.False(eggs.groceryData.isBroken);
+		Player.RunSeconds(1f);
+		Assert.NotNull(Object.FindObjectOfType(typeof(BAG_FragilityTimer)));
+		Assert.False(eggs.groceryData.isBroken);
+		Player.RunSeconds(4f);
+		Assert.True(eggs.groceryData.isBroken);
+		Assert.Null(Object.FindObjectOfType(typeof(BAG_FragilityTimer)));
+
+		// One milk stays under the stress line.
+		Player.Reset(dataPath);
+		breaks = 0;
+		eggs = EggsUnderMilk(1);
+		Player.RunSeconds(6f);
+		Assert.Equal(4f, eggs.fragility.weightFromAbove);
+		Assert.Equal(0, breaks);
+	}
+}
