@@ -38,8 +38,8 @@ namespace UnityEngine
 
 		public Material[] materials { get { return (Material[])materials_.Clone(); } set { materials_ = (Material[])value.Clone(); ownMaterial = true; } }
 
-		/// A unit box around the object, scaled as it is.
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+		/// A unit box around the object, scaled and turned as it is.
+		public Bounds bounds { get { return Collider.WorldBox(transform, Vector3.zero, Vector3.one); } }
 
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
@@ -98,7 +98,20 @@ namespace UnityEngine
 		public PhysicMaterial material;
 		public PhysicMaterial sharedMaterial;
 		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
-		public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+		public virtual Bounds bounds { get { return WorldBox(transform, Vector3.zero, Vector3.one); } }
+
+		/// The world-space box around a local box of the transform, as Unity gives a turned collider's bounds.
+		internal static Bounds WorldBox(Transform t, Vector3 localCenter, Vector3 localSize)
+		{
+			Vector3 half = Vector3.Scale(t.lossyScale, localSize) * 0.5f;
+			Quaternion r = t.rotation;
+			Vector3 ax = r * new Vector3(half.x, 0, 0), ay = r * new Vector3(0, half.y, 0), az = r * new Vector3(0, 0, half.z);
+			Vector3 extents = new Vector3(
+				Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x),
+				Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y),
+				Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
+			return new Bounds(t.TransformPoint(localCenter), extents * 2f);
+		}
 		public bool Raycast(Ray ray, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
 	}
 
@@ -110,7 +123,7 @@ namespace UnityEngine
 
 		public override Bounds bounds
 		{
-			get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(transform.lossyScale, size)); }
+			get { return WorldBox(transform, center, size); }
 		}
 	}
 

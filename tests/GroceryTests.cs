@@ -1,0 +1,138 @@
+using UnityEngine;
+using Xunit;
+
+public class GroceryTests : PlayerTest
+{
+	private BAG_Grocery Cereal()
+	{
+		StartManagers();
+		SceneObjects.Level<BAG_SingleBagMode>(typeof(BAG_SingleBagScoringHooks), SceneObjects.ScoreGoal(100, 200, 300)).NewBag();
+		return SceneObjects.Place<BAG_Grocery>("Cereal.prefab", new Vector3(1, 1, 0));
+	}
+
+	[Fact]
+	public void RotationTurnsThePieceAboutItsCentreAndItsShapeWithIt()
+	{
+		BAG_Grocery cereal = Cereal();
+		Vector3 centre = cereal.GetColliderBounds().center;
+		Assert.Equal(Orientation.UP, cereal.groceryData.orientation);
+		Assert.Equal(2, cereal.groceryData.GetShapeWidth());
+		Assert.Equal(3, cereal.groceryData.GetShapeHeight());
+
+		cereal.RotateClockwise();
+		Assert.Equal(Orientation.RIGHT, cereal.groceryData.orientation);
+		Assert.Equal(3, cereal.groceryData.GetShapeWidth());
+		Assert.Equal(2, cereal.groceryData.GetShapeHeight());
+		Assert.True((cereal.GetColliderBounds().center - centre).magnitude < 1e-3f);
+		Assert.Equal(new Vector3(3, 2, 1), cereal.GetColliderBounds().size);
+
+		cereal.RotateClockwise();
+		cereal.RotateClockwise();
+		Assert.Equal(Orientation.LEFT, cereal.groceryData.orientation);
+		cereal.RotateCounterclockwise();
+		cereal.RotateCounterclockwise();
+		Assert.Equal(Orientation.RIGHT, cereal.groceryData.orientation);
+		cereal.RotateCounterclockwise();
+		Assert.Equal(Orientation.UP, cereal.groceryData.orientation);
+
+		// A piece's starting turn gives its orientation.
+		cereal.SetOrientation(Orientation.DOWN);
+		cereal.groceryData.orientation = Orientation.UP;
+		cereal.DetectGroceryOrientation();
+		Assert.Equal(Orientation.DOWN, cereal.groceryData.orientation);
+	}
+
+	[Fact]
+	public void StatesSetLayersFragilityAndPhysics()
+	{
+		BAG_Grocery cereal = Cereal();
+		Player.RunFrame();
+		cereal.GotoState(GroceryState.ONCONVEYOR);
+		Assert.Equal(LayerMask.NameToLayer("OnConveyor"), cereal.gameObject.layer);
+		Assert.False(cereal.fragility.fragilityEnabled);
+
+		cereal.GotoState(GroceryState.RELEASED);
+		Assert.Equal(LayerMask.NameToLayer("InBag"), cereal.transform.GetChild(0).gameObject.layer);
+		Assert.True(cereal.fragility.fragilityEnabled);
+		Assert.Equal(Color.gray, cereal.bodyRenderer.material.color);
+
+		cereal.groceryData.isBroken = true;
+		cereal.GotoState(GroceryState.ONCONVEYOR);
+		cereal.GotoState(GroceryState.RELEASED);
+		Assert.False(cereal.fragility.fragilityEnabled);
+
+		cereal.SetPhysics(true);
+		Assert.NotNull(cereal.rigidbody);
+		cereal.SetPhysics(false);
+		Player.RunFrame();
+		Assert.True(cereal.rigidbody == null);
+	}
+
+	[Fact]
+	public void TheGlowTurnsTheBodyToTheGlowMaterialAndBack()
+	{
+		BAG_Grocery cereal = Cereal();
+		Material own = cereal.bodyRenderer.material;
+		cereal.PerformGlowEffect(0f);
+		Player.RunFrame();
+		Assert.True(cereal.doingGlowEffect);
+		Assert.NotSame(own, cereal.bodyRenderer.material);
+		Assert.Equal("GlowEffect", cereal.bodyRenderer.material.shader == null ? cereal.bodyRenderer.material.name : "");
+		Player.RunSeconds(1.1f);
+		Assert.False(cereal.doingGlowEffect);
+		Assert.Same(own, cereal.bodyRenderer.material);
+	}
+
+	[Fact]
+	public void GlowGoalsKeepTheirGroceriesGlowingInTheirColour()
+	{
+		BAG_Grocery cereal = Cereal();
+		Material own = cereal.bodyRenderer.material;
+		BAG_ObjectGlow first = cereal.gameObject.AddComponent<BAG_ObjectGlow>();
+		first.glowColor = Color.blue;
+		first.SetGlowingObj(cereal.bodyRenderer);
+		Assert.Equal(Color.blue, cereal.bodyRenderer.material.color);
+		BAG_ObjectGlow second = cereal.gameObject.AddComponent<BAG_ObjectGlow>();
+		second.glowColor = Color.red;
+		second.SetGlowingObj(cereal.bodyRenderer);
+		Player.RunSeconds(0.5f);
+
+		Object.Destroy(second);
+		Player.RunFrame();
+		Assert.NotSame(own, cereal.bodyRenderer.material);
+		Object.Destroy(first);
+		Player.RunFrame();
+		Assert.Same(own, cereal.bodyRenderer.material);
+	}
+
+	[Fact]
+	public void TheGyroTiltsTheGravityOfTheBaggedGroceriesAndGivesItBack()
+	{
+		BAG_Grocery cereal = Cereal();
+		BAG_GroceryGyro gyro = new GameObject("Bag").AddComponent<BAG_GroceryGyro>();
+		gyro.SetAffectedGroceries(new System.Collections.Generic.List<GroceryData> { cereal.groceryData, cereal.groceryData });
+		Assert.Single(gyro.affectedGroceries);
+		Player.RunFrame();
+		Input.accelerationValue = new Vector3(-0.5f, -0.86f, 0f);
+		Player.RunFrame();
+		Assert.True(cereal.gravity.x < 0f);
+		Assert.Equal(Physics.gravity.y, cereal.gravity.y, 3);
+		gyro.enabled = false;
+		Assert.Equal(Physics.gravity, cereal.gravity);
+	}
+
+	[Fact]
+	public void TheWeightLabelShowsWhatPressesAndItsDanger()
+	{
+		BAG_Grocery cereal = Cereal();
+		BAG_GroceryDebug debug = cereal.gameObject.AddComponent<BAG_GroceryDebug>();
+		Player.RunFrame();
+		Assert.Equal("0.00", debug.weightLabel.Text);
+		var weights = new System.Collections.Generic.Dictionary<BAG_Fragility, float> { { cereal.fragility, 8.5f } };
+		debug.UpdateWeightLabel(weights, 8.5f);
+		Assert.Equal("CEREAL - 8.50\n8.50", debug.weightLabel.Text);
+		Assert.Equal(Color.yellow, debug.weightLabel.Color);
+		debug.UpdateWeightLabel(weights, 11f);
+		Assert.Equal(Color.red, debug.weightLabel.Color);
+	}
+}
