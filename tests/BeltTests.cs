@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// The belt of a placed single-bag level: the customer's groceries in order, moved along, removed at its end.
+public class BeltTests : PlayerTest
+{
+	private readonly List<GroceryType> spawned = new List<GroceryType>();
+	private readonly List<GroceryType> fell = new List<GroceryType>();
+
+	private BAG_ConveyorSettings Level()
+	{
+		StartManagers();
+		Application.LoadLevel("BAG_Standard_01");
+		Player.RunFrame();
+		SceneObjects.Place("SingleBagLevel.prefab");
+		GameObject.Find("TimeLimit").GetComponent<BAG_GoalTimeLimit>().timeLimit = 60f;
+		Managers.Events.AddListener(e => spawned.Add(((BAG_Grocery)e.userInfo).groceryData.groceryType), EventKind.EventGrocerySpawned);
+		Managers.Events.AddListener(e => fell.Add(((EventGroceryFellOffConveyor)e).groceryData.groceryType), EventKind.EventGroceryFellOffConveyor);
+		return GameObject.Find("Shift").GetComponent<BAG_ConveyorSettings>();
+	}
+
+	private void Play()
+	{
+		Managers.Game.SetState(GameState.GAMEPLAY);
+		Assert.True(Player.RunUntil(() => Object.FindObjectOfType(typeof(BAG_Intro)) != null, 100));
+		Player.RunFrames(3);
+		((BAG_Intro)Object.FindObjectOfType(typeof(BAG_Intro))).playButton.Tap();
+		Assert.True(Player.RunUntil(() => Managers.Game.currentShift.gameplayState == GameplayState.PLACEMENT, 100));
+	}
+
+	[Fact]
+	public void TheBeltTakesTheCustomersGroceriesInOrderAndStopsThemAtItsEnd()
+	{
+		Level();
+		Play();
+		Player.RunSeconds(6f);
+		Assert.Equal(new[] { GroceryType.MILK, GroceryType.EGGS, GroceryType.MILK }, spawned);
+		Assert.Empty(fell);
+
+		// The first waits a unit short of the end of the belt, sitting on it; the next keeps 1.5 units behind it.
+		List<BAG_Grocery> onBelt = new List<BAG_Grocery>((BAG_Grocery[])Object.FindObjectsOfType(typeof(BAG_Grocery)));
+		onBelt.RemoveAll(g => g.state != GroceryState.ONCONVEYOR);
+		onBelt.Sort((a, b) => b.GetColliderBounds().max.x.CompareTo(a.GetColliderBounds().max.x));
+		Assert.Equal(3, onBelt.Count);
+		float rightEnd = Camera.main.ViewportToWorldPoint(Vector3.one).x;
+		Assert.InRange(onBelt[0].GetColliderBounds().max.x, rightEnd - 1.2f, rightEnd - 0.8f);
+		Assert.Equal(6f, onBelt[0].GetColliderBounds().min.y, 3);
+		Assert.InRange(onBelt[0].GetColliderBounds().min.x - onBelt[1].GetColliderBounds().max.x, 1.3f, 1.7f);
+	}
+
+	[Fact]
+	public void TheLaserRemovesWhatReachesIt()
+	{
+		Level().addDeathTrap = true;
+		Play();
+		Player.RunSeconds(6f);
+		Assert.Equal(new[] { GroceryType.MILK, GroceryType.EGGS, GroceryType.MILK }, fell);
+	}
+
+	[Fact]
+	public void AnEdgeBeltRunsItsGroceriesOffItsEnd()
+	{
+		Level().conveyorType = ConveyorType.Edge;
+		Play();
+		Player.RunSeconds(6f);
+		Assert.Equal(new[] { GroceryType.MILK, GroceryType.EGGS, GroceryType.MILK }, fell);
+		Assert.False(Managers.Game.currentShift.conveyor.HasGroceries());
+	}
+}
+
+/// Dragging as far as the stand-in's input reaches: touches are set, but physics casts hit nothing.
+public class DragTests : PlayerTest
+{
+	[Fact]
+	public void ATouchFindsNoGroceryWhereCastsHitNothing()
+	{
+		StartManagers();
+		BAG_GroceryDrag drag = Managers.GroceryDrag;
+		Managers.Game.gameState = GameState.GAMEPLAY;
+		SceneObjects.Level<BAG_SingleBagMode>(typeof(BAG_SingleBagScoringHooks), SceneObjects.ScoreGoal(100, 200, 300)).gameplayState = GameplayState.PLACEMENT;
+		SceneObjects.Grocery(GroceryType.MILK, 1, 2, Vector3.zero);
+
+		Input.touchesValue = new[] { new Touch { fingerId = 0, phase = TouchPhase.Began, position = new Vector2(160, 240) } };
+		Player.RunFrame();
+		Assert.False(drag.IsDraggingGrocery());
+		Input.touchesValue = new[] { new Touch { fingerId = 0, phase = TouchPhase.Ended, position = new Vector2(160, 240) } };
+		Player.RunFrame();
+		Input.touchesValue = new Touch[0];
+		Player.RunFrame();
+
+		// With nothing held, rotating and letting go change nothing.
+		drag.RotateGrocery(true);
+		drag.StopDragging();
+		Assert.False(drag.IsDraggingGrocery());
+		Assert.Null(GameObject.Find("NoRotation(Clone)"));
+		Assert.Empty(Player.Errors);
+	}
+}
+
+public class StageFreezerTests : PlayerTest
+{
+	[Fact]
+	public void TheFreezerOpensItsDoorRunsItsFogAndShowsItsLockedRows()
+	{
+		StartManagers();
+		ResourceManager.frontendBundle.Load();
+		GameObject go = SceneObjects.Inactive("Freezer", typeof(BAG_StageFreezer));
+		BAG_StageFreezer freezer = go.GetComponent<BAG_StageFreezer>();
+		freezer.doorGO = new GameObject("Door");
+		Sprite fog = new GameObject("Fog").AddComponent<Sprite>();
+		fog.pixelDimensions = new Vector2(10, 10);
+		freezer.fogSprites = new[] { fog };
+		freezer.fogMovementSpeeds = new[] { 4f };
+		freezer.overlaySprites = new SimpleSprite[3];
+		for (int i = 0; i < 3; i++)
+		{
+			freezer.overlaySprites[i] = new GameObject("Row" + i).AddComponent<SimpleSprite>();
+			freezer.overlaySprites[i].transform.position = new Vector3(0, 2 * i, 0);
+		}
+		go.SetActive(true);
+
+		Player.RunSeconds(1.2f);
+		Assert.Equal(20f, freezer.doorGO.transform.position.x, 3);
+		Assert.InRange(fog.lowerLeftPixel.x, 4f, 5f);
+		Player.RunSeconds(4f);
+		Assert.True(fog.lowerLeftPixel.x < 20f);
+
+		freezer.EnableRow(0);
+		freezer.EnableRow(1);
+		freezer.DisableRow(1);
+		Bounds locked = freezer.GetDisabledRowBounds();
+		Assert.Equal(1.5f, locked.min.y, 3);
+		Assert.Equal(4.5f, locked.max.y, 3);
+	}
+}
