@@ -136,3 +136,31 @@ public class GroceryTests : PlayerTest
 		Assert.Equal(Color.red, debug.weightLabel.Color);
 	}
 }
+
+public class GroceryAnimTests : PlayerTest
+{
+	[Fact]
+	public void BodyAnimationsPlayTheirClipAndStopAfterIt()
+	{
+		StartManagers();
+		BAG_Grocery milk = SceneObjects.Place<BAG_Grocery>("Milk.prefab", Vector3.zero);
+		AnimationClip wobble = new AnimationClip { name = "Wobble", length = 0.5f };
+		milk.groceryAnim.nervousAnim.animClip = wobble;
+		Player.RunFrame();
+		Animation animation = milk.GetComponentInChildren<Animation>();
+
+		milk.groceryAnim.PlayBodyAnim(ReactionType.Nervous);
+		Assert.True(animation.IsPlaying(wobble.ToString()));
+		Assert.Equal(WrapMode.ClampForever, wobble.wrapMode);
+		Player.RunSeconds(0.6f);
+		Assert.False(animation.isPlaying);
+
+		// A looping one plays until stopped.
+		milk.groceryAnim.nervousAnim.loop = true;
+		milk.groceryAnim.PlayBodyAnim(ReactionType.Nervous);
+		Player.RunSeconds(1f);
+		Assert.True(animation.IsPlaying(wobble.ToString()));
+		milk.groceryAnim.StopBodyAnim(ReactionType.Nervous);
+		Assert.False(animation.isPlaying);
+	}
+}

@@ -363,7 +363,11 @@ namespace UnityEngine
 		public void CrossFade(string name, float fadeLength) { Play(name); }
 		public void CrossFade(string name, float fadeLength, PlayMode mode) { Play(name); }
 		public AnimationState PlayQueued(string name, QueueMode mode) { Play(name); return this[name]; }
-		public void Blend(string name, float targetWeight = 1f, float fadeLength = 0.3f) { this[name].weight = targetWeight; }
+		public void Blend(string name, float targetWeight = 1f, float fadeLength = 0.3f)
+		{
+			this[name].weight = targetWeight;
+			Play(name);
+		}
 		public void Stop() { playingName = null; }
 		public void Stop(string name) { if (playingName == name) playingName = null; }
 		public void Sample() { }

@@ -34,7 +34,7 @@ namespace UnityEngine
 
 		public override int GetHashCode() { return GetInstanceID(); }
 
-		public override string ToString() { return name + " (" + GetType().Name + ")"; }
+		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static void Destroy(Object obj) { Player.QueueDestroy(obj, 0f); }
 
