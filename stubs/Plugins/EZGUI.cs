@@ -102,10 +102,14 @@ public class UIButton : AutoSpriteBase, IUIObject
 	public void SetInputDelegate(EZInputDelegate del) { inputDelegate = del; }
 
 	/// Stand-in only: a tap on the button calls its input delegate, as a touch would.
-	public void Tap()
+	public void Tap() { Send(POINTER_INFO.INPUT_EVENT.TAP); }
+
+	/// Stand-in only: a pointer event of the given kind on the button.
+	public void Send(POINTER_INFO.INPUT_EVENT evt)
 	{
 		if (!controlIsEnabled || !gameObject.activeInHierarchy) return;
 		POINTER_INFO ptr = POINTER_INFO.Tap(this);
+		ptr.evt = evt;
 		inputDelegate?.Invoke(ref ptr);
 	}
 }
@@ -266,6 +270,12 @@ public class EZTransition
 		EZAnimator.transitions.Add(this);
 	}
 
+	/// A transition that has not run.
+	internal EZTransition()
+	{
+		stopped = true;
+	}
+
 	public bool IsRunning() { return !stopped; }
 
 	public void StopSafe()
@@ -293,7 +303,8 @@ public class UIPanelBase : MonoBehaviour
 
 	public EZTransition GetTransition(UIPanelManager.SHOW_MODE mode)
 	{
-		return mode == UIPanelManager.SHOW_MODE.BringInForward || mode == UIPanelManager.SHOW_MODE.BringInBack ? bringIn : dismiss;
+		EZTransition t = mode == UIPanelManager.SHOW_MODE.BringInForward || mode == UIPanelManager.SHOW_MODE.BringInBack ? bringIn : dismiss;
+		return t ?? new EZTransition();
 	}
 
 	public void AddTempTransitionDelegate(TransitionCompleteDelegate del) { tempDelegates += del; }
@@ -309,11 +320,7 @@ public class UIPanelBase : MonoBehaviour
 	public virtual void Dismiss()
 	{
 		EZTransition t = null;
-		t = dismiss = new EZTransition(() =>
-		{
-			gameObject.SetActiveRecursively(false);
-			Ended(t);
-		});
+		t = dismiss = new EZTransition(() => Ended(t));
 	}
 
 	private void Ended(EZTransition t)
@@ -328,24 +335,34 @@ public class UIPanel : UIPanelBase
 {
 }
 
-/// Shows one of its child panels at a time.
+/// Shows one of its child panels at a time; the one shown is CurrentPanel.
 public class UIPanelManager : MonoBehaviour
 {
 	public enum SHOW_MODE { BringInForward, BringInBack, DismissForward, DismissBack }
 
 	public UIPanelBase CurrentPanel { get; private set; }
 
-	public void BringInImmediate(int index)
+	/// The panels it manages are its direct children, in order.
+	private List<UIPanelBase> Panels()
 	{
-		UIPanelBase[] panels = GetComponentsInChildren<UIPanelBase>(true);
-		foreach (UIPanelBase p in panels) p.gameObject.SetActiveRecursively(false);
-		CurrentPanel = panels[index];
-		CurrentPanel.gameObject.SetActiveRecursively(true);
+		List<UIPanelBase> panels = new List<UIPanelBase>();
+		foreach (Transform child in transform)
+		{
+			UIPanelBase p = child.GetComponent<UIPanelBase>();
+			if (p != null) panels.Add(p);
+		}
+		return panels;
 	}
 
+	public void BringInImmediate(int index)
+	{
+		CurrentPanel = Panels()[index];
+		if (!CurrentPanel.gameObject.activeSelf) CurrentPanel.gameObject.SetActiveRecursively(true);
+	}
+
+	/// As EZ GUI's panels by default, a dismissed panel stays active; it is only no longer the one shown.
 	public void DismissImmediate()
 	{
-		if (CurrentPanel != null) CurrentPanel.gameObject.SetActiveRecursively(false);
 		CurrentPanel = null;
 	}
 }
