@@ -10,6 +10,7 @@ namespace UnityEngine
 	{
 		internal bool awakened;
 		internal bool started;
+		internal long wakeOrder;
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
 

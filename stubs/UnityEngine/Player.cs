@@ -15,6 +15,7 @@ namespace UnityEngine
 		private static readonly Dictionary<string, int> levelIndices = new Dictionary<string, int>();
 		private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		private static string pendingLevel;
+		private static long wakeCount;
 
 		/// The fixed length of a frame, in unscaled seconds.
 		public static float FrameTime = 1f / 30f;
@@ -95,7 +96,10 @@ namespace UnityEngine
 			if (HasQuit) return;
 			Time.Advance(FrameTime);
 			List<MonoBehaviour> live = Live();
-			foreach (MonoBehaviour mb in live)
+			// Start comes in the order the scripts woke, as Unity queues them.
+			List<MonoBehaviour> starting = live.FindAll(mb => !mb.started);
+			starting.Sort((a, b) => a.wakeOrder.CompareTo(b.wakeOrder));
+			foreach (MonoBehaviour mb in starting)
 			{
 				if (mb.started || !Alive(mb)) continue;
 				mb.started = true;
@@ -202,6 +206,7 @@ namespace UnityEngine
 			if (!mb.awakened)
 			{
 				mb.awakened = true;
+				mb.wakeOrder = ++wakeCount;
 				Call(mb, "Awake", null);
 			}
 			if (mb.enabledValue && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, "OnEnable", null);
