@@ -74,4 +74,124 @@ public class FrontendTests : PlayerTest
 		Assert.Equal("BAG_Standard_01", loaded);
 		Assert.Equal(0, Managers.Game.currentShiftPack.currentShiftIndex);
 	}
+
+	[Fact]
+	public void OptionsToggleTheSoundAndSaveIt()
+	{
+		Boot();
+		BAG_MainMenu menu = Screen<BAG_MainMenu>();
+		menu.optionsButton.Send(POINTER_INFO.INPUT_EVENT.PRESS);
+		Player.RunSeconds(0.3f);
+		Assert.Equal(2.5f, menu.optionsScript.soundButton.transform.localPosition.y, 3);
+
+		menu.optionsScript.soundButton.Tap();
+		Assert.False(Settings.Audio.sfxEnabled);
+		Assert.False(Managers.Profile.Settings_GetAudio());
+		Assert.Equal(1, menu.optionsScript.soundToggleIcon.CurAnimIndex);
+		menu.optionsScript.soundButton.Tap();
+		Assert.True(Settings.Audio.sfxEnabled);
+		Assert.Equal(0, menu.optionsScript.soundToggleIcon.CurAnimIndex);
+
+		menu.optionsScript.trailerButton.Tap();
+		Assert.Contains("http://www.example.com/trailer", Player.OpenedURLs);
+		menu.optionsButton.Send(POINTER_INFO.INPUT_EVENT.PRESS);
+		Player.RunSeconds(0.3f);
+		Assert.Equal(0f, menu.optionsScript.soundButton.transform.localPosition.y, 3);
+	}
+
+	[Fact]
+	public void TheLanguagePickerSwitchesTheLanguage()
+	{
+		Boot();
+		BAG_MainMenu menu = Screen<BAG_MainMenu>();
+		UIButton3D[] flags = System.Array.FindAll((UIButton3D[])Object.FindObjectsOfType(typeof(UIButton3D)), b => b.name == "FlagButton");
+		Assert.Equal(2, flags.Length);
+		Assert.Equal(0, menu.languageSelectScript.mainFlagIcon.CurAnimIndex);
+
+		menu.languageButton.Tap();
+		Player.RunSeconds(0.3f);
+		UIButton3D french = System.Array.Find(flags, f => ((PackedSprite)f.Data).CurAnimIndex == 1);
+		Assert.Equal(-2f, french.transform.localPosition.y, 3);
+		french.Tap();
+		Assert.Equal("French", LanguageManager.language.name);
+		Assert.Equal("French", Managers.Profile.Settings_GetLanguage());
+		Assert.Equal(1, menu.languageSelectScript.mainFlagIcon.CurAnimIndex);
+	}
+
+	[Fact]
+	public void CreditsComeAndGo()
+	{
+		Boot();
+		Screen<BAG_MainMenu>().infoButton.Tap();
+		WaitForTransition(GameState.CREDITS);
+		BAG_Credits credits = Screen<BAG_Credits>();
+		Assert.Same(credits.transform.parent.GetComponent<UIPanel>(), credits.frontendPanelManager.CurrentPanel);
+		Assert.Equal("1.0", credits.versionNumberLabel.Text);
+		Assert.True(credits.eraseButton.IsHidden());
+		credits.websiteButton.Tap();
+		Assert.Contains("http://www.example.com/", Player.OpenedURLs);
+
+		credits.backButton.Tap();
+		WaitForTransition(GameState.MAIN_MENU);
+		Assert.Same(Screen<BAG_MainMenu>().transform.parent.GetComponent<UIPanel>(), credits.frontendPanelManager.CurrentPanel);
+	}
+
+	[Fact]
+	public void PausingTellsTheGameAndAResetReloadsTheLevel()
+	{
+		Boot();
+		bool? paused = null;
+		Managers.Events.AddListener(e => paused = (bool)e.userInfo, EventKind.EventGamePaused);
+		Managers.Game.PauseGame();
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(paused);
+		Managers.Game.UnpauseGame();
+		Assert.Equal(1f, Time.timeScale);
+		Assert.False(paused);
+
+		Managers.Game.currentShiftPack = Managers.Game.shiftPacks[0];
+		Screen<BAG_MainMenu>().playButton.Tap();
+		WaitForTransition(GameState.PACK_SELECT);
+		int loads = 0;
+		Player.LevelLoaded += level => loads++;
+		Managers.Game.currentShiftPack = Managers.Game.shiftPacks[3];
+		Managers.Game.LoadShift(0);
+		WaitForTransition(GameState.GAMEPLAY);
+		Assert.Equal("BAG_UltimateBagger", Application.loadedLevelName);
+		Managers.Game.ResetLevel();
+		WaitForTransition(GameState.GAMEPLAY);
+		Assert.Equal(2, loads);
+		Assert.True(Managers.Game.restartedShift);
+	}
+
+	[Fact]
+	public void ALockedRowOfAnOpenPackOffersItsUnlockAndButtonsIgnoreSpam()
+	{
+		// A profile where the rampage pack is open.
+		DataFile profile = new DataFile(System.IO.Path.Combine(dataPath, "profile0.txt"));
+		profile.SetBool("2" + BAG_Profile.unlocked, true);
+		profile.Flush(false);
+		Boot();
+
+		BAG_MainMenu menu = Screen<BAG_MainMenu>();
+		menu.optionsButton.Send(POINTER_INFO.INPUT_EVENT.PRESS);
+		menu.optionsScript.feedbackButton.Tap();
+		menu.optionsScript.feedbackButton.Tap();
+		Assert.Single(Player.OpenedURLs, "http://www.example.com/feedback");
+
+		menu.playButton.Tap();
+		WaitForTransition(GameState.PACK_SELECT);
+		PackSelectIcon rampage = System.Array.Find((PackSelectIcon[])Object.FindObjectsOfType(typeof(PackSelectIcon)), i => i.GetPack() == Managers.Game.shiftPacks[1]);
+		// A swipe brings the rampage card to the middle, then a tap takes it.
+		Screen<BAG_PackSelect>().packSelectScrollList.ScrollToItem(1, 0.3f);
+		rampage.tapButton.Tap();
+		WaitForTransition(GameState.SHIFT_SELECT);
+
+		RowLock rowLock = (RowLock)Object.FindObjectOfType(typeof(RowLock));
+		Assert.Equal("28", rowLock.GetComponentInChildren<SpriteText>().Text);
+		Player.RunFrame();
+		rowLock.GetComponentInChildren<UIButton3D>().Tap();
+		Assert.True(PopupManager.popupIAP != null);
+		Assert.Contains("28", PopupManager.popupIAP.messageLabel.Text);
+	}
 }
