@@ -73,3 +73,24 @@ public class DebugToolTests : PlayerTest
 		Assert.StartsWith("V1.0.0:100T2L" + (int)BuildSettings.BuildLanguage + "Y2A0V2S1:", BuildSettings.BuildCode());
 	}
 }
+
+public class ShowFpsTests : PlayerTest
+{
+	[Fact]
+	public void TheFrameRateShowsOnlyWhenTheDebugSettingAsks()
+	{
+		StartManagers();
+		SpriteText label = new GameObject("FPS").AddComponent<SpriteText>();
+		ShowFPS fps = label.gameObject.AddComponent<ShowFPS>();
+		Player.RunFrame();
+		Assert.True(label.IsHidden());
+		Assert.False(fps.enabled);
+
+		Settings.Debug.showFPS = true;
+		SpriteText shown = new GameObject("FPS2").AddComponent<SpriteText>();
+		shown.gameObject.AddComponent<ShowFPS>();
+		Player.RunSeconds(0.6f);
+		Assert.EndsWith(" FPS", shown.Text);
+		Assert.False(shown.IsHidden());
+	}
+}

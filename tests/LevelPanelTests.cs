@@ -88,3 +88,23 @@ public class LevelPanelTests : PlayerTest
 		Assert.False(results.medalsComponent.silverMedal.GetComponentInChildren<PackedSprite>().IsHidden());
 	}
 }
+
+public class TutorialFadeTests : PlayerTest
+{
+	[Fact]
+	public void ATutorialHintFadesInWhenTheShiftStartsAndOutAfterItsTime()
+	{
+		StartManagers();
+		GameObject hint = new GameObject("Hint");
+		SimpleSprite sprite = hint.AddComponent<SimpleSprite>();
+		hint.AddComponent<BAG_TutorialFadeInOut>();
+		Player.RunFrame();
+		Assert.Equal(0f, sprite.Color.a);
+
+		Managers.Events.FireEvent(new EventBase(EventKind.EventShiftStarted));
+		Player.RunSeconds(1.1f);
+		Assert.Equal(0.5f, sprite.Color.a, 3);
+		Player.RunSeconds(4.2f);
+		Assert.Equal(0f, sprite.Color.a, 3);
+	}
+}
