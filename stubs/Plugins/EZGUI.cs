@@ -256,8 +256,6 @@ public class EZScreenPlacement : MonoBehaviour
 /// A panel transition: it ends on the next frame, then calls its end delegates.
 public class EZTransition
 {
-	public delegate void TransitionEndDelegate();
-
 	private readonly int endFrame;
 	private bool stopped;
 	private readonly Action end;
@@ -275,8 +273,6 @@ public class EZTransition
 	{
 		stopped = true;
 	}
-
-	public bool IsRunning() { return !stopped; }
 
 	public void StopSafe()
 	{

@@ -39,8 +39,6 @@ namespace UnityEngine
 
 		public static string loadedLevelName { get { return loadedLevelNameValue; } }
 
-		public static int loadedLevel { get { return loadedLevelValue; } }
-
 		public static bool isLoadingLevel { get { return Player.IsLoadingLevel; } }
 
 		/// Stand-in only: what Application.systemLanguage answers.
@@ -61,7 +59,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
@@ -97,36 +94,29 @@ namespace UnityEngine
 	{
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public float deltaTime;
-		public int tapCount;
 		public TouchPhase phase;
 	}
 
 	public static class Input
 	{
 		private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-		private static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
 
-		/// Stand-in only: the touches, mouse, acceleration and orientation the host or a test sets.
+		/// Stand-in only: the touches, mouse position, acceleration and orientation the host or a test sets.
 		public static Touch[] touchesValue = new Touch[0];
 		public static Vector3 mousePositionValue;
-		public static bool[] mouseButtons = new bool[3];
 		public static Vector3 accelerationValue = new Vector3(0, -1, 0);
 		public static DeviceOrientation deviceOrientationValue = DeviceOrientation.Portrait;
 
 		/// Stand-in only: presses a key for the next frame's GetKeyDown.
-		public static void PressKey(KeyCode key) { keysDown.Add(key); keysHeld.Add(key); }
+		public static void PressKey(KeyCode key) { keysDown.Add(key); }
 
-		/// Stand-in only: lets go of every key.
-		public static void ReleaseKeys() { keysDown.Clear(); keysHeld.Clear(); }
 
 		internal static void Reset()
 		{
-			ReleaseKeys();
+			keysDown.Clear();
 			touchesValue = new Touch[0];
 			mousePositionValue = Vector3.zero;
-			mouseButtons = new bool[3];
 			accelerationValue = new Vector3(0, -1, 0);
 			deviceOrientationValue = DeviceOrientation.Portrait;
 		}
@@ -137,15 +127,9 @@ namespace UnityEngine
 		public static int touchCount { get { return touchesValue.Length; } }
 		public static Touch GetTouch(int index) { return touchesValue[index]; }
 		public static Vector3 mousePosition { get { return mousePositionValue; } }
-		public static bool GetMouseButton(int button) { return mouseButtons[button]; }
-		public static bool GetMouseButtonDown(int button) { return mouseButtons[button]; }
-		public static bool GetMouseButtonUp(int button) { return false; }
 		public static Vector3 acceleration { get { return accelerationValue; } }
 		public static DeviceOrientation deviceOrientation { get { return deviceOrientationValue; } }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool multiTouchEnabled { get; set; }
 	}
 
 	public static class Screen
@@ -153,11 +137,6 @@ namespace UnityEngine
 		public static int width { get; set; } = 320;
 		public static int height { get; set; } = 480;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static bool autorotateToPortrait { get; set; }
-		public static bool autorotateToPortraitUpsideDown { get; set; }
-		public static bool autorotateToLandscapeLeft { get; set; }
-		public static bool autorotateToLandscapeRight { get; set; }
-		public static int sleepTimeout { get; set; }
 	}
 
 	public static class SystemInfo

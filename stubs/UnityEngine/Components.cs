@@ -8,8 +8,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public bool castShadows;
-		public bool receiveShadows;
 		[SerializeField] private Material[] materials_ = new Material[0];
 		[NonSerialized] private bool ownMaterial;
 
@@ -34,14 +32,10 @@ namespace UnityEngine
 			set { materials_ = new[] { value }; ownMaterial = true; }
 		}
 
-		public Material[] sharedMaterials { get { return (Material[])materials_.Clone(); } set { materials_ = (Material[])value.Clone(); } }
-
 		public Material[] materials { get { return (Material[])materials_.Clone(); } set { materials_ = (Material[])value.Clone(); ownMaterial = true; } }
 
 		/// A unit box around the object, scaled and turned as it is.
 		public Bounds bounds { get { return Collider.WorldBox(transform, Vector3.zero, Vector3.one); } }
-
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -63,13 +57,10 @@ namespace UnityEngine
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
 		public Color[] colors = new Color[0];
-		public Vector3[] normals = new Vector3[0];
 		public int subMeshCount = 1;
 		public Bounds bounds;
 
 		public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; colors = new Color[0]; }
-		public void RecalculateBounds() { }
-		public void RecalculateNormals() { }
 
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
 		{
@@ -94,7 +85,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 		public PhysicMaterial material;
 		public PhysicMaterial sharedMaterial;
 		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
@@ -112,7 +102,6 @@ namespace UnityEngine
 				Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
 			return new Bounds(t.TransformPoint(localCenter), extents * 2f);
 		}
-		public bool Raycast(Ray ray, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
 	}
 
 	public class BoxCollider : Collider
@@ -153,7 +142,6 @@ namespace UnityEngine
 		public Vector3 point;
 		public Vector3 normal;
 		public Collider thisCollider;
-		public Collider otherCollider;
 	}
 
 	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
@@ -171,21 +159,14 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public Vector3 angularVelocity;
 		public float mass = 1f;
 		public float drag;
-		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool isKinematic;
-		public bool freezeRotation;
 		public RigidbodyInterpolation interpolation;
 		public RigidbodyConstraints constraints;
 
-		public void AddForce(Vector3 force) { }
 		public void AddForce(Vector3 force, ForceMode mode) { }
-		public void AddTorque(Vector3 torque) { }
-		public void Sleep() { }
-		public void WakeUp() { }
 	}
 
 	/// Physics does not simulate: casts hit nothing.
@@ -193,27 +174,15 @@ namespace UnityEngine
 	{
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
-		public static bool Raycast(Ray ray, out RaycastHit hit) { hit = new RaycastHit(); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask) { hit = new RaycastHit(); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask) { hit = new RaycastHit(); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return new RaycastHit[0]; }
 		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance, int layerMask) { return new RaycastHit[0]; }
-		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance, int layerMask) { return new RaycastHit[0]; }
 	}
 
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
 		public bool orthographic;
-		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public float depth;
-		public int cullingMask = -1;
 		public Color backgroundColor;
 		public Rect rect = new Rect(0, 0, 1, 1);
 
@@ -230,8 +199,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Camera[] allCameras { get { return Array.ConvertAll(FindObjectsOfType(typeof(Camera)), o => (Camera)o); } }
-
 		private float HalfHeight { get { return orthographic ? orthographicSize : 5f; } }
 
 		/// An orthographic mapping of the screen onto the plane in front of the camera.
@@ -242,20 +209,7 @@ namespace UnityEngine
 			return transform.position + transform.rotation * local;
 		}
 
-		public Vector3 WorldToScreenPoint(Vector3 p)
-		{
-			float h = HalfHeight, w = h * Screen.width / Screen.height;
-			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-			return new Vector3((local.x / w + 1f) * 0.5f * Screen.width, (local.y / h + 1f) * 0.5f * Screen.height, local.z);
-		}
-
 		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
-
-		public Vector3 WorldToViewportPoint(Vector3 p)
-		{
-			Vector3 s = WorldToScreenPoint(p);
-			return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-		}
 
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0)), transform.forward); }
 	}
@@ -277,11 +231,6 @@ namespace UnityEngine
 		public float pitch = 1f;
 		public bool loop;
 		public bool mute;
-		public bool playOnAwake = true;
-		public bool ignoreListenerVolume;
-		public float panLevel;
-		public float minDistance = 1f;
-		public float maxDistance = 500f;
 		public int priority = 128;
 		private bool playing;
 		private bool paused;
@@ -311,22 +260,16 @@ namespace UnityEngine
 
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
-
 	public class AnimationState
 	{
 		public string name;
 		public AnimationClip clip;
 		public float speed = 1f;
 		public float time;
-		public float normalizedTime;
 		public float weight;
 		public bool enabled;
 		public int layer;
 		public WrapMode wrapMode;
-		public AnimationBlendMode blendMode;
 		public float length { get { return clip != null ? clip.length : 0f; } }
 	}
 
@@ -334,7 +277,6 @@ namespace UnityEngine
 	public class Animation : Behaviour, IEnumerable
 	{
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 		private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		private string playingName;
@@ -362,7 +304,6 @@ namespace UnityEngine
 		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fadeLength) { Play(name); }
 		public void CrossFade(string name, float fadeLength, PlayMode mode) { Play(name); }
-		public AnimationState PlayQueued(string name, QueueMode mode) { Play(name); return this[name]; }
 		public void Blend(string name, float targetWeight = 1f, float fadeLength = 0.3f)
 		{
 			this[name].weight = targetWeight;
@@ -372,8 +313,6 @@ namespace UnityEngine
 		public void Stop(string name) { if (playingName == name) playingName = null; }
 		public void Sample() { }
 		public void AddClip(AnimationClip c, string name) { this[name].clip = c; }
-		public AnimationClip GetClip(string name) { return states.TryGetValue(name, out AnimationState s) ? s.clip : null; }
-		public int GetClipCount() { return states.Count; }
 		public IEnumerator GetEnumerator() { return new List<AnimationState>(states.Values).GetEnumerator(); }
 	}
 }

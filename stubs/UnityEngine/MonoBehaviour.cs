@@ -14,8 +14,6 @@ namespace UnityEngine
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
 
-		public bool useGUILayout { get; set; }
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			Coroutine c = new Coroutine(this, routine);
@@ -38,8 +36,6 @@ namespace UnityEngine
 			return StartCoroutine((IEnumerator)m.Invoke(this, args));
 		}
 
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-
 		public void StopCoroutine(string methodName)
 		{
 			foreach (Coroutine c in coroutines.ToArray())
@@ -53,18 +49,12 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines.ToArray()) c.Stop();
 		}
 
-		public void Invoke(string methodName, float time) { invokes.Add(new PendingInvoke(methodName, Time.time + time, -1f)); }
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			invokes.Add(new PendingInvoke(methodName, Time.time + time, repeatRate));
-		}
+		public void Invoke(string methodName, float time) { invokes.Add(new PendingInvoke(methodName, Time.time + time)); }
 
 		public void CancelInvoke() { invokes.Clear(); }
 
 		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.methodName == methodName); }
 
-		public bool IsInvoking(string methodName) { return invokes.Exists(i => i.methodName == methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 
@@ -73,8 +63,7 @@ namespace UnityEngine
 			foreach (PendingInvoke i in invokes.ToArray())
 			{
 				if (i.at > Time.time || !invokes.Contains(i)) continue;
-				if (i.repeat >= 0) i.at += Math.Max(i.repeat, 1e-4f);
-				else invokes.Remove(i);
+				invokes.Remove(i);
 				Player.Call(this, i.methodName, null);
 			}
 		}
@@ -92,14 +81,12 @@ namespace UnityEngine
 	internal class PendingInvoke
 	{
 		public readonly string methodName;
-		public float at;
-		public readonly float repeat;
+		public readonly float at;
 
-		public PendingInvoke(string methodName, float at, float repeat)
+		public PendingInvoke(string methodName, float at)
 		{
 			this.methodName = methodName;
 			this.at = at;
-			this.repeat = repeat;
 		}
 	}
 

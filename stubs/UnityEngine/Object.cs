@@ -12,8 +12,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 
-		public HideFlags hideFlags { get; set; }
-
 		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 
 		public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
@@ -80,8 +78,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
-
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
 	public enum Space { World = 0, Self = 1 }
@@ -139,8 +135,6 @@ namespace UnityEngine
 			get { return activeInHierarchy; }
 			set { SetActive(value); }
 		}
-
-		public bool isStatic { get; set; }
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
@@ -237,11 +231,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			for (Transform t = transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-
 		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
 		{
 			foreach (Component c in transform.GetComponentsInChildren(typeof(MonoBehaviour), false))
@@ -280,18 +269,7 @@ namespace UnityEngine
 		{
 			return Player.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
-			go.AddComponent<BoxCollider>();
-			return go;
-		}
 	}
-
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane }
 
 	public class Component : Object
 	{

@@ -358,8 +358,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float timeSinceLevelLoad { get { return timeSinceLevelLoadValue; } }
 		public static int frameCount { get; private set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float smoothDeltaTime { get { return deltaTime; } }
 
 		internal static void Advance(float frame)
 		{
