@@ -16,20 +16,13 @@ public class BagTests : PlayerTest
 		origin = mode.grid.transform.position;
 	}
 
-	private BAG_Grocery Bagged(string asset, float x, float y)
-	{
-		BAG_Grocery grocery = SceneObjects.Place<BAG_Grocery>(asset, origin + new Vector3(x, y, 0));
-		grocery.GotoState(GroceryState.RELEASED);
-		Managers.Events.FireEvent(new EventGroceryAdded(grocery.groceryData));
-		return grocery;
-	}
 
 	[Fact]
 	public void GroceriesTakeTheirCellsAndTheBagCountsItsFullness()
 	{
 		LevelWithBag();
-		BAG_Grocery milk = Bagged("Milk.prefab", 0, 0);
-		BAG_Grocery eggs = Bagged("Eggs.prefab", 1, 0);
+		BAG_Grocery milk = SceneObjects.Bagged("Milk.prefab", 0, 0);
+		BAG_Grocery eggs = SceneObjects.Bagged("Eggs.prefab", 1, 0);
 		Player.RunFrame();
 
 		BAG_Grid grid = mode.grid;
@@ -56,8 +49,8 @@ public class BagTests : PlayerTest
 	public void AReleasedGroceryDropsACellAtATimeOntoWhatIsBelow()
 	{
 		LevelWithBag();
-		BAG_Grocery milk = Bagged("Milk.prefab", 0, 0);
-		BAG_Grocery eggs = Bagged("Eggs.prefab", 0, 6);
+		BAG_Grocery milk = SceneObjects.Bagged("Milk.prefab", 0, 0);
+		BAG_Grocery eggs = SceneObjects.Bagged("Eggs.prefab", 0, 6);
 		mode.gameplayState = GameplayState.PLACEMENT;
 		Player.RunFrames(2);
 		Assert.True(eggs.falling);
@@ -71,13 +64,7 @@ public class BagTests : PlayerTest
 	public void TheBagButtonFinishesAMinimallyFullBagAndANewBagComes()
 	{
 		StartManagers();
-		Application.LoadLevel("BAG_Standard_02");
-		Player.RunFrame();
-		SceneObjects.Place("MultiBagLevel.prefab");
-		Managers.Game.SetState(GameState.GAMEPLAY);
-		Assert.True(Player.RunUntil(() => Object.FindObjectOfType(typeof(BAG_Intro)) != null, 100));
-		Player.RunFrames(3);
-		((BAG_Intro)Object.FindObjectOfType(typeof(BAG_Intro))).playButton.Tap();
+		SceneObjects.StartLevel("MultiBagLevel.prefab", "BAG_Standard_02").playButton.Tap();
 		BAG_BaseMode mode = Managers.Game.currentShift;
 		Assert.True(Player.RunUntil(() => mode.gameplayState == GameplayState.PLACEMENT, 100));
 
@@ -88,10 +75,9 @@ public class BagTests : PlayerTest
 
 		// Eight cereals fill two thirds of the bag: past its 40% minimum.
 		BAG_Bag first = mode.bag;
-		origin = mode.grid.transform.position;
 		for (int x = 0; x < 8; x += 2)
 			for (int y = 0; y < 6; y += 3)
-				Bagged("Cereal.prefab", x, y);
+				SceneObjects.Bagged("Cereal.prefab", x, y);
 		Player.RunSeconds(0.6f);
 		Assert.True(tap.controlIsEnabled);
 

@@ -31,26 +31,17 @@ public class FragilityTests : PlayerTest
 public class WeightTests : PlayerTest
 {
 	private BAG_SingleBagMode mode;
-	private Vector3 origin;
 	private int breaks;
 
-	private BAG_Grocery Bagged(string asset, float x, float y)
-	{
-		BAG_Grocery grocery = SceneObjects.Place<BAG_Grocery>(asset, origin + new Vector3(x, y, 0));
-		grocery.GotoState(GroceryState.RELEASED);
-		Managers.Events.FireEvent(new EventGroceryAdded(grocery.groceryData));
-		return grocery;
-	}
 
 	private BAG_Grocery EggsUnderMilk(int milks)
 	{
 		StartManagers();
 		mode = SceneObjects.Level<BAG_SingleBagMode>(typeof(BAG_SingleBagScoringHooks), SceneObjects.ScoreGoal(100, 200, 300));
 		mode.NewBag();
-		origin = mode.grid.transform.position;
 		Managers.Events.AddListener(e => breaks++, EventKind.EventGroceryBroken);
-		BAG_Grocery eggs = Bagged("Eggs.prefab", 0, 0);
-		for (int i = 0; i < milks; i++) Bagged("Milk.prefab", 0, 1 + 2 * i);
+		BAG_Grocery eggs = SceneObjects.Bagged("Eggs.prefab", 0, 0);
+		for (int i = 0; i < milks; i++) SceneObjects.Bagged("Milk.prefab", 0, 1 + 2 * i);
 		mode.gameplayState = GameplayState.PLACEMENT;
 		return eggs;
 	}

@@ -15,14 +15,7 @@ public class GroupingTests : PlayerTest
 	}
 
 	private BAG_BaseMode mode;
-	private Vector3 origin;
 
-	private void Bagged(string asset, float x, float y)
-	{
-		BAG_Grocery grocery = SceneObjects.Place<BAG_Grocery>(asset, origin + new Vector3(x, y, 0));
-		grocery.GotoState(GroceryState.RELEASED);
-		Managers.Events.FireEvent(new EventGroceryAdded(grocery.groceryData));
-	}
 
 	/// The bag is finished and taken away, and a new one comes, as the bag check does.
 	private void NextBag()
@@ -30,7 +23,6 @@ public class GroupingTests : PlayerTest
 		Managers.Events.FireEvent(new EventBase(EventKind.EventBagFinished, mode.bag.bagData));
 		Object.Destroy(mode.bag.gameObject);
 		mode.NewBag();
-		origin = mode.grid.transform.position;
 		Player.RunFrame();
 	}
 
@@ -44,19 +36,18 @@ public class GroupingTests : PlayerTest
 		goal.predefinedGroup = new Group("Breakfast");
 		mode.goals = new BAG_Goal[] { goal };
 		mode.NewBag();
-		origin = mode.grid.transform.position;
 		mode.gameplayState = GameplayState.PLACEMENT;
 		Group breakfast = Managers.Grouping.groups[0];
 
 		// Milk and cereal apart: no grouping.
-		Bagged("Milk.prefab", 0, 0);
-		Bagged("Cereal.prefab", 4, 0);
+		SceneObjects.Bagged("Milk.prefab", 0, 0);
+		SceneObjects.Bagged("Cereal.prefab", 4, 0);
 		Player.RunFrames(3);
 		Assert.Equal(0, breakfast.levelTriggerCount);
 		Assert.False(goal.MedalConditionsMet());
 
 		// A cereal dropped beside the milk triggers it once when it lands, and its bonus comes after its delay.
-		Bagged("Cereal.prefab", 1, 4);
+		SceneObjects.Bagged("Cereal.prefab", 1, 4);
 		Player.RunSeconds(1f);
 		Assert.Equal(1, breakfast.levelTriggerCount);
 		Assert.True(goal.MedalConditionsMet());
@@ -64,20 +55,20 @@ public class GroupingTests : PlayerTest
 		Assert.Equal(10f + 20f + 20f + 50f, score.goalValue);
 
 		// A second pair in the same bag is over the bag's cap; after the bag it counts again, up to the level's cap.
-		Bagged("Milk.prefab", 7, 0);
-		Bagged("Cereal.prefab", 5, 6);
+		SceneObjects.Bagged("Milk.prefab", 7, 0);
+		SceneObjects.Bagged("Cereal.prefab", 5, 6);
 		Player.RunSeconds(1f);
 		Assert.Equal(1, breakfast.levelTriggerCount);
 		NextBag();
-		Bagged("Milk.prefab", 0, 0);
-		Bagged("Cereal.prefab", 1, 4);
+		SceneObjects.Bagged("Milk.prefab", 0, 0);
+		SceneObjects.Bagged("Cereal.prefab", 1, 4);
 		Player.RunSeconds(1f);
 		Assert.Equal(2, breakfast.levelTriggerCount);
 
 		breakfast.levelTriggerCount = breakfast.maxTriggersPerLevel;
 		NextBag();
-		Bagged("Milk.prefab", 0, 0);
-		Bagged("Cereal.prefab", 1, 4);
+		SceneObjects.Bagged("Milk.prefab", 0, 0);
+		SceneObjects.Bagged("Cereal.prefab", 1, 4);
 		Player.RunSeconds(1f);
 		Assert.Equal(breakfast.maxTriggersPerLevel, breakfast.levelTriggerCount);
 	}

@@ -12,13 +12,7 @@ public class LevelPanelTests : PlayerTest
 		ShiftPack pack = Managers.Game.shiftPacks[0];
 		Managers.Game.currentShiftPack = pack;
 		pack.currentShiftIndex = 0;
-		Application.LoadLevel("BAG_Standard_01");
-		Player.RunFrame();
-		SceneObjects.Place("SingleBagLevel.prefab");
-		Managers.Game.SetState(GameState.GAMEPLAY);
-		Assert.True(Player.RunUntil(() => Object.FindObjectOfType(typeof(BAG_Intro)) != null, 100));
-		Player.RunFrames(3);
-		intro = (BAG_Intro)Object.FindObjectOfType(typeof(BAG_Intro));
+		intro = SceneObjects.StartLevel("SingleBagLevel.prefab", "BAG_Standard_01");
 	}
 
 	[Fact]

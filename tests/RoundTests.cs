@@ -10,15 +10,7 @@ public class RoundTests : PlayerTest
 		ShiftPack pack = Managers.Game.shiftPacks[0];
 		Managers.Game.currentShiftPack = pack;
 		pack.currentShiftIndex = 0;
-		Application.LoadLevel("BAG_Standard_01");
-		Player.RunFrame();
-		SceneObjects.Place("SingleBagLevel.prefab");
-		Managers.Game.SetState(GameState.GAMEPLAY);
-
-		Assert.True(Player.RunUntil(() => Object.FindObjectOfType(typeof(BAG_Intro)) != null, 100));
-		Player.RunFrames(3);
-		BAG_Intro intro = (BAG_Intro)Object.FindObjectOfType(typeof(BAG_Intro));
-		intro.playButton.Tap();
+		SceneObjects.StartLevel("SingleBagLevel.prefab", "BAG_Standard_01").playButton.Tap();
 
 		Assert.True(Player.RunUntil(() => Managers.Game.currentShift.gameplayState == GameplayState.RESULTS, 30 * 60));
 		Player.RunFrames(60);

@@ -18,6 +18,28 @@ public static class SceneObjects
 		return ((GameObject)UnityEngine.Object.Instantiate(asset, position, Quaternion.identity)).GetComponent<T>();
 	}
 
+	/// A grocery from tests/Scenes let go at cell (x, y) of the current bag, as a drop from the drag does.
+	public static BAG_Grocery Bagged(string assetFile, float x, float y)
+	{
+		BAG_Grocery grocery = Place<BAG_Grocery>(assetFile, Managers.Game.currentShift.grid.transform.position + new Vector3(x, y, 0));
+		grocery.GotoState(GroceryState.RELEASED);
+		Managers.Events.FireEvent(new EventGroceryAdded(grocery.groceryData));
+		return grocery;
+	}
+
+	/// Loads a level scene as the game does (its objects placed from tests/Scenes) and starts its gameplay;
+	/// returns the intro once it shows.
+	public static BAG_Intro StartLevel(string sceneFile, string level)
+	{
+		Application.LoadLevel(level);
+		Player.RunFrame();
+		Place(sceneFile);
+		Managers.Game.SetState(GameState.GAMEPLAY);
+		Player.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(BAG_Intro)) != null, 100);
+		Player.RunFrames(3);
+		return (BAG_Intro)UnityEngine.Object.FindObjectOfType(typeof(BAG_Intro));
+	}
+
 	/// The level's HUD, set up hidden as BAG_BaseMode.SetupHUD does.
 	public static BAG_HUD Hud()
 	{
