@@ -35,7 +35,7 @@ public class DataFile
 	/// <summary>
 	/// The backup file beside the save file: name_backup.txt.
 	/// </summary>
-	public string backupPath
+	private string backupPath
 	{
 		get { return Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath) + "_backup.txt"); }
 	}
