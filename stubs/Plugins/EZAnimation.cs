@@ -350,6 +350,14 @@ public abstract class EZColorAnimation : EZAnimation
 {
 	protected Color start;
 	protected Color end;
+
+	protected T Setup<T>(ANIM_MODE mode, Color current, Color? begin, Color dest, Interpolator interp, float dur, float delay,
+		CompletionDelegate startDel, CompletionDelegate endDel) where T : EZColorAnimation
+	{
+		start = From(mode, current, begin, dest, out end);
+		Begin(interp, dur, delay, startDel, endDel);
+		return (T)this;
+	}
 }
 
 public class FadeSprite : EZColorAnimation
@@ -363,19 +371,13 @@ public class FadeSprite : EZColorAnimation
 	public static FadeSprite Do(SpriteRoot sprite, ANIM_MODE mode, Color begin, Color dest, Interpolator interp, float dur = 1f, float delay = 0f,
 		CompletionDelegate startDel = null, CompletionDelegate endDel = null)
 	{
-		FadeSprite a = new FadeSprite { sprite = sprite };
-		a.start = From(mode, sprite.Color, begin, dest, out a.end);
-		a.Begin(interp, dur, delay, startDel, endDel);
-		return a;
+		return new FadeSprite { sprite = sprite }.Setup<FadeSprite>(mode, sprite.Color, begin, dest, interp, dur, delay, startDel, endDel);
 	}
 
 	public static FadeSprite Do(SpriteRoot sprite, ANIM_MODE mode, Color dest, Interpolator interp, float dur = 1f, float delay = 0f,
 		CompletionDelegate startDel = null, CompletionDelegate endDel = null)
 	{
-		FadeSprite a = new FadeSprite { sprite = sprite };
-		a.start = From(mode, sprite.Color, null, dest, out a.end);
-		a.Begin(interp, dur, delay, startDel, endDel);
-		return a;
+		return new FadeSprite { sprite = sprite }.Setup<FadeSprite>(mode, sprite.Color, null, dest, interp, dur, delay, startDel, endDel);
 	}
 }
 
@@ -392,19 +394,13 @@ public class FadeSpriteAlpha : FadeSprite
 	public static new FadeSpriteAlpha Do(SpriteRoot sprite, ANIM_MODE mode, Color begin, Color dest, Interpolator interp, float dur = 1f, float delay = 0f,
 		CompletionDelegate startDel = null, CompletionDelegate endDel = null)
 	{
-		FadeSpriteAlpha a = new FadeSpriteAlpha { sprite = sprite };
-		a.start = From(mode, sprite.Color, begin, dest, out a.end);
-		a.Begin(interp, dur, delay, startDel, endDel);
-		return a;
+		return new FadeSpriteAlpha { sprite = sprite }.Setup<FadeSpriteAlpha>(mode, sprite.Color, begin, dest, interp, dur, delay, startDel, endDel);
 	}
 
 	public static new FadeSpriteAlpha Do(SpriteRoot sprite, ANIM_MODE mode, Color dest, Interpolator interp, float dur = 1f, float delay = 0f,
 		CompletionDelegate startDel = null, CompletionDelegate endDel = null)
 	{
-		FadeSpriteAlpha a = new FadeSpriteAlpha { sprite = sprite };
-		a.start = From(mode, sprite.Color, null, dest, out a.end);
-		a.Begin(interp, dur, delay, startDel, endDel);
-		return a;
+		return new FadeSpriteAlpha { sprite = sprite }.Setup<FadeSpriteAlpha>(mode, sprite.Color, null, dest, interp, dur, delay, startDel, endDel);
 	}
 }
 
@@ -419,19 +415,13 @@ public class FadeText : EZColorAnimation
 	public static FadeText Do(SpriteText text, ANIM_MODE mode, Color begin, Color dest, Interpolator interp, float dur = 1f, float delay = 0f,
 		CompletionDelegate startDel = null, CompletionDelegate endDel = null)
 	{
-		FadeText a = new FadeText { text = text };
-		a.start = From(mode, text.Color, begin, dest, out a.end);
-		a.Begin(interp, dur, delay, startDel, endDel);
-		return a;
+		return new FadeText { text = text }.Setup<FadeText>(mode, text.Color, begin, dest, interp, dur, delay, startDel, endDel);
 	}
 
 	public static FadeText Do(SpriteText text, ANIM_MODE mode, Color dest, Interpolator interp, float dur = 1f, float delay = 0f,
 		CompletionDelegate startDel = null, CompletionDelegate endDel = null)
 	{
-		FadeText a = new FadeText { text = text };
-		a.start = From(mode, text.Color, null, dest, out a.end);
-		a.Begin(interp, dur, delay, startDel, endDel);
-		return a;
+		return new FadeText { text = text }.Setup<FadeText>(mode, text.Color, null, dest, interp, dur, delay, startDel, endDel);
 	}
 }
 
@@ -446,18 +436,12 @@ public class FadeMaterial : EZColorAnimation
 	public static FadeMaterial Do(Material material, ANIM_MODE mode, Color begin, Color dest, Interpolator interp, float dur = 1f, float delay = 0f,
 		CompletionDelegate startDel = null, CompletionDelegate endDel = null)
 	{
-		FadeMaterial a = new FadeMaterial { material = material };
-		a.start = From(mode, material.color, begin, dest, out a.end);
-		a.Begin(interp, dur, delay, startDel, endDel);
-		return a;
+		return new FadeMaterial { material = material }.Setup<FadeMaterial>(mode, material.color, begin, dest, interp, dur, delay, startDel, endDel);
 	}
 
 	public static FadeMaterial Do(Material material, ANIM_MODE mode, Color dest, Interpolator interp, float dur = 1f, float delay = 0f,
 		CompletionDelegate startDel = null, CompletionDelegate endDel = null)
 	{
-		FadeMaterial a = new FadeMaterial { material = material };
-		a.start = From(mode, material.color, null, dest, out a.end);
-		a.Begin(interp, dur, delay, startDel, endDel);
-		return a;
+		return new FadeMaterial { material = material }.Setup<FadeMaterial>(mode, material.color, null, dest, interp, dur, delay, startDel, endDel);
 	}
 }
