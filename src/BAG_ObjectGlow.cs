@@ -19,14 +19,8 @@ public class BAG_ObjectGlow : MonoBehaviour
 	public void SetGlowingObj(Renderer pRenderer)
 	{
 		glowingRenderer = pRenderer;
-		originalMaterial = pRenderer.material;
-		foreach (BAG_ObjectGlow other in GetComponents<BAG_ObjectGlow>())
-		{
-			if (other != this && other.glowingRenderer == pRenderer)
-			{
-				originalMaterial = other.originalMaterial;
-			}
-		}
+		BAG_ObjectGlow other = OtherGlow();
+		originalMaterial = other != null ? other.originalMaterial : pRenderer.material;
 
 		Material glowMaterial = new Material(Settings.Gameplay.glowEffectMaterial);
 		glowMaterial.mainTexture = originalMaterial.mainTexture;
@@ -54,13 +48,24 @@ public class BAG_ObjectGlow : MonoBehaviour
 		}
 
 		// Another glow still on this renderer keeps it glowing.
+		if (OtherGlow() == null)
+		{
+			glowingRenderer.material = originalMaterial;
+		}
+	}
+
+	/// <summary>
+	/// Another glow of this object on the same renderer, or null.
+	/// </summary>
+	private BAG_ObjectGlow OtherGlow()
+	{
 		foreach (BAG_ObjectGlow other in GetComponents<BAG_ObjectGlow>())
 		{
 			if (other != this && other.glowingRenderer == glowingRenderer)
 			{
-				return;
+				return other;
 			}
 		}
-		glowingRenderer.material = originalMaterial;
+		return null;
 	}
 }
