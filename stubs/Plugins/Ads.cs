@@ -12,10 +12,8 @@ public class MobclixManager : MonoBehaviour
 
 public class MobclixAndroidManager : MonoBehaviour
 {
-	public static event Action adDidLoadEvent;
-
 	/// Never raised here: no ad loads.
-	internal static void Loaded() { adDidLoadEvent?.Invoke(); }
+	public static event Action adDidLoadEvent;
 }
 
 public enum MobclixAndroidAd
@@ -30,9 +28,8 @@ public static class MobclixAndroid
 	/// Stand-in only: whether a banner has been created, and whether it is hidden.
 	public static bool bannerCreated;
 	public static bool bannerHidden = true;
-	public static long refreshTime;
 
-	public static void setRefreshTime(long seconds) { refreshTime = seconds; }
+	public static void setRefreshTime(long seconds) { }
 	public static float getScreenDensity() { return 1f; }
 	public static void createBanner(MobclixAndroidAd type, float x, float y) { bannerCreated = true; }
 	public static void destroyBanner() { bannerCreated = false; bannerHidden = true; }

@@ -257,7 +257,6 @@ public class EZScreenPlacement : MonoBehaviour
 public class EZTransition
 {
 	private readonly int endFrame;
-	private bool stopped;
 	private readonly Action end;
 
 	internal EZTransition(Action end)
@@ -269,21 +268,16 @@ public class EZTransition
 	}
 
 	/// A transition that has not run.
-	internal EZTransition()
-	{
-		stopped = true;
-	}
+	internal EZTransition() { }
 
 	public void StopSafe()
 	{
-		stopped = true;
 		EZAnimator.transitions.Remove(this);
 	}
 
 	internal bool Step()
 	{
 		if (Time.frameCount < endFrame) return false;
-		stopped = true;
 		end();
 		return true;
 	}

@@ -59,12 +59,12 @@ namespace UnityEngine
 			for (Type t = from.GetType(); t != null && t != typeof(Object); t = t.BaseType)
 			{
 				bool engineBase = t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(Transform);
+				bool stubType = t.Assembly == engine || t.Assembly.GetName().Name == "Plugins";
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsInitOnly || f.IsNotSerialized || f.IsLiteral) continue;
-					bool stubType = t.Assembly == engine || t.Assembly.GetName().Name == "Plugins";
-					bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false) || (stubType && !engineBase);
-					if (engineBase) serialized = f.IsPublic || f.Name == "enabledValue";
+					bool serialized = engineBase ? f.IsPublic || f.Name == "enabledValue"
+						: f.IsPublic || f.IsDefined(typeof(SerializeField), false) || stubType;
 					if (!serialized || !Serializable(f.FieldType)) continue;
 					object v = CopyValue(f.GetValue(from), map);
 					if (v != Skip) f.SetValue(to, v);

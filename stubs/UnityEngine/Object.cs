@@ -148,7 +148,7 @@ namespace UnityEngine
 			if (activeSelfValue == value) return;
 			bool was = activeInHierarchy;
 			activeSelfValue = value;
-			Player.ActiveChanged(this, was);
+			Player.ActiveStateFrom(this, was);
 		}
 
 		public void SetActiveRecursively(bool value)

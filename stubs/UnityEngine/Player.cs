@@ -221,8 +221,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void ActiveChanged(GameObject go, bool was) { ActiveStateFrom(go, was); }
-
 		/// Gives the object and its descendants their OnEnable/OnDisable calls after its active state in the hierarchy changed.
 		internal static void ActiveStateFrom(GameObject go, bool was)
 		{

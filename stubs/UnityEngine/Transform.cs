@@ -105,12 +105,7 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
 
-		public void Rotate(Vector3 euler, Space space)
-		{
-			Quaternion q = Quaternion.Euler(euler);
-			if (space == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
+		public void Rotate(Vector3 euler, Space space) { Rotate(Quaternion.Euler(euler), space); }
 
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 
@@ -118,9 +113,10 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 
-		public void Rotate(Vector3 axis, float angle, Space space)
+		public void Rotate(Vector3 axis, float angle, Space space) { Rotate(Quaternion.AngleAxis(angle, axis), space); }
+
+		private void Rotate(Quaternion q, Space space)
 		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			if (space == Space.Self) localRotation = localRotation * q;
 			else rotation = q * rotation;
 		}
