@@ -1,4 +1,3 @@
-using System.Collections;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -51,8 +50,6 @@ public class DebugToolTests : PlayerTest
 		Assert.EndsWith("STOP\n", log);
 	}
 
-	private class Runner : MonoBehaviour { }
-
 	[Fact]
 	public void ABundleStoredUnderTheDataFolderIsReadFromThereAndKept()
 	{
@@ -60,7 +57,7 @@ public class DebugToolTests : PlayerTest
 		Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Bundles"));
 		File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "Bundles", name), new byte[] { 1, 2, 3 });
 
-		new GameObject("Runner").AddComponent<Runner>().StartCoroutine(BundleRetriever.inst.RetrieveAssetBundle("levels.bundle"));
+		SceneObjects.RunCoroutine(BundleRetriever.inst.RetrieveAssetBundle("levels.bundle"));
 		Assert.True(Player.RunUntil(() => BundleRetriever.inst.bundle != null, 300));
 		Assert.Equal(name, BundleRetriever.inst.bundle.name);
 		Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Bundles", name)));

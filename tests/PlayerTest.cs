@@ -34,7 +34,7 @@ public abstract class PlayerTest : IDisposable
 		BuildSettings.BuildAdvertising = advertising;
 		// A quit leaves the managers shut down for good; the next test's game starts afresh.
 		typeof(Managers).GetField("shuttingDown", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
-		Player.Reset();
+		Player.Reset(dataPath);
 		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
 	}
 }

@@ -4,19 +4,31 @@ using UnityEngine;
 /// Places the objects that a level or frontend scene would hold, with the fields the scene sets.
 public static class SceneObjects
 {
-	/// An inactive object with the components; the caller sets their fields, then activates it as a scene load would.
+	/// A scene file or test asset from tests/Scenes.
+	private static GameObject Asset(string file)
+	{
+		return Player.LoadPrefab(System.IO.Path.Combine(AppContext.BaseDirectory, "Scenes", file));
+	}
+
 	/// Places the objects of a scene file from tests/Scenes, as the scene's load would.
 	public static GameObject Place(string sceneFile)
 	{
-		return (GameObject)UnityEngine.Object.Instantiate(Player.LoadPrefab(System.IO.Path.Combine(AppContext.BaseDirectory, "Scenes", sceneFile)));
+		return (GameObject)UnityEngine.Object.Instantiate(Asset(sceneFile));
 	}
 
 	/// A copy of a test asset from tests/Scenes (a grocery prefab) at the position, as the spawner or a scene places one.
 	public static T Place<T>(string assetFile, Vector3 position) where T : Component
 	{
-		GameObject asset = Player.LoadPrefab(System.IO.Path.Combine(AppContext.BaseDirectory, "Scenes", assetFile));
-		return ((GameObject)UnityEngine.Object.Instantiate(asset, position, Quaternion.identity)).GetComponent<T>();
+		return ((GameObject)UnityEngine.Object.Instantiate(Asset(assetFile), position, Quaternion.identity)).GetComponent<T>();
 	}
+
+	/// Runs a coroutine of a class that is no script on a plain object, as a caller's MonoBehaviour would.
+	public static void RunCoroutine(System.Collections.IEnumerator routine)
+	{
+		new GameObject("Runner").AddComponent<Runner>().StartCoroutine(routine);
+	}
+
+	private class Runner : MonoBehaviour { }
 
 	/// A grocery from tests/Scenes let go at cell (x, y) of the current bag, as a drop from the drag does.
 	public static BAG_Grocery Bagged(string assetFile, float x, float y)
@@ -49,6 +61,7 @@ public static class SceneObjects
 		return hud;
 	}
 
+	/// An inactive object with the components; the caller sets their fields, then activates it as a scene load would.
 	public static GameObject Inactive(string name, params Type[] components)
 	{
 		GameObject go = new GameObject(name);

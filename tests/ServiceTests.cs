@@ -22,7 +22,7 @@ public class ServiceTests : PlayerTest
 
 		for (int i = 0; i < 2; i++)
 		{
-			IEnumeratorRunner.Run(AdvertManager.Interstitial_Show_Coroutine());
+			SceneObjects.RunCoroutine(AdvertManager.Interstitial_Show_Coroutine());
 			Player.RunFrames(20);
 			Assert.Equal("BAG_Startup", Application.loadedLevelName);
 		}
@@ -122,14 +122,5 @@ public class ServiceTests : PlayerTest
 			"http://store.example.com/nook/com.example.bagit.android", "http://store.example.com/samsung/com.example.bagit.android",
 			"http://store.example.com/tmobile/com.example.bagit.android", "http://store.example.com/fuhu/com.example.bagit.android",
 			"http://store.example.com/x" }, Player.OpenedURLs);
-	}
-
-	/// Runs a coroutine of a static class on a plain object, as a caller's MonoBehaviour would.
-	private class IEnumeratorRunner : MonoBehaviour
-	{
-		public static void Run(System.Collections.IEnumerator routine)
-		{
-			new GameObject("Runner").AddComponent<IEnumeratorRunner>().StartCoroutine(routine);
-		}
 	}
 }
