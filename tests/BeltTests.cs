@@ -69,32 +69,58 @@ public class BeltTests : PlayerTest
 	}
 }
 
-/// Dragging as far as the stand-in's input reaches: touches are set, but physics casts hit nothing.
+/// Dragging with touches as a player's finger would, on a placed single-bag level.
 public class DragTests : PlayerTest
 {
-	[Fact]
-	public void ATouchFindsNoGroceryWhereCastsHitNothing()
+	private BAG_Grocery grocery;
+
+	/// Plays the level until the first grocery waits at the end of the belt.
+	private void Level()
 	{
 		StartManagers();
-		BAG_GroceryDrag drag = Managers.GroceryDrag;
-		Managers.Game.gameState = GameState.GAMEPLAY;
-		SceneObjects.Level<BAG_SingleBagMode>(typeof(BAG_SingleBagScoringHooks), SceneObjects.ScoreGoal(100, 200, 300)).gameplayState = GameplayState.PLACEMENT;
-		SceneObjects.Grocery(GroceryType.MILK, 1, 2, Vector3.zero);
+		BAG_Intro intro = SceneObjects.StartLevel("SingleBagLevel.prefab", "BAG_Standard_01");
+		GameObject.Find("TimeLimit").GetComponent<BAG_GoalTimeLimit>().timeLimit = 60f;
+		intro.playButton.Tap();
+		Assert.True(Player.RunUntil(() => Managers.Game.currentShift.gameplayState == GameplayState.PLACEMENT, 100));
+		Player.RunSeconds(3f);
+		foreach (BAG_Grocery g in (BAG_Grocery[])Object.FindObjectsOfType(typeof(BAG_Grocery)))
+		{
+			if (g.state == GroceryState.ONCONVEYOR && (grocery == null || g.transform.position.x > grocery.transform.position.x)) grocery = g;
+		}
+	}
 
-		Input.touchesValue = new[] { new Touch { fingerId = 0, phase = TouchPhase.Began, position = new Vector2(160, 240) } };
-		Player.RunFrame();
-		Assert.False(drag.IsDraggingGrocery());
-		Input.touchesValue = new[] { new Touch { fingerId = 0, phase = TouchPhase.Ended, position = new Vector2(160, 240) } };
-		Player.RunFrame();
+	private void Drag(Vector3 to)
+	{
+		SceneObjects.Finger(TouchPhase.Began, grocery.GetColliderBounds().center);
+		Assert.True(Managers.GroceryDrag.IsDraggingGrocery());
+		for (int i = 0; i < 30; i++) SceneObjects.Finger(TouchPhase.Moved, to);
+		SceneObjects.Finger(TouchPhase.Ended, to);
 		Input.touchesValue = new Touch[0];
 		Player.RunFrame();
+	}
 
-		// With nothing held, rotating and letting go change nothing.
-		drag.RotateGrocery(true);
-		drag.StopDragging();
-		Assert.False(drag.IsDraggingGrocery());
-		Assert.Null(GameObject.Find("NoRotation(Clone)"));
+	[Fact]
+	public void AGroceryDraggedOverTheBagLandsInItAndScores()
+	{
+		Level();
+		Drag(Managers.Game.currentShift.grid.transform.position + new Vector3(1f, 1f, 0));
+		Player.RunSeconds(1f);
+		Assert.True(grocery.isBagged);
+		Assert.NotEqual(GroceryState.ONCONVEYOR, grocery.state);
+		Assert.True(Managers.Game.currentShift.scoringRules.score > 0);
 		Assert.Empty(Player.Errors);
+	}
+
+	[Fact]
+	public void AGroceryLetGoAwayFromTheBagGoesBackOnTheBelt()
+	{
+		Level();
+		Vector3 onBelt = grocery.transform.position;
+		Drag(onBelt + new Vector3(-2f, 4f, 0));
+		Assert.False(grocery.isBagged);
+		Assert.Equal(GroceryState.ONCONVEYOR, grocery.state);
+		Assert.Equal(onBelt.y, grocery.transform.position.y, 3);
+		Assert.Equal(0f, Managers.Game.currentShift.scoringRules.score);
 	}
 }
 

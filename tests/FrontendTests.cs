@@ -76,6 +76,24 @@ public class FrontendTests : PlayerTest
 	}
 
 	[Fact]
+	public void TheDoorsOpenForPackSelectAndCloseBackOnTheMainMenu()
+	{
+		Boot();
+		BAG_Frontend frontend = Screen<BAG_Frontend>();
+		Screen<BAG_MainMenu>().playButton.Tap();
+		WaitForTransition(GameState.PACK_SELECT);
+		Player.RunSeconds(1.5f);
+		Assert.Equal(-10f, frontend.leftDoorSprite.transform.localPosition.x, 3);
+		Assert.Equal(10f, frontend.rightDoorSprite.transform.localPosition.x, 3);
+
+		Screen<BAG_PackSelect>().backButton.Tap();
+		WaitForTransition(GameState.MAIN_MENU);
+		Player.RunSeconds(1.5f);
+		Assert.Equal(0f, frontend.leftDoorSprite.transform.localPosition.x, 3);
+		Assert.Equal(0f, frontend.rightDoorSprite.transform.localPosition.x, 3);
+	}
+
+	[Fact]
 	public void OptionsToggleTheSoundAndSaveIt()
 	{
 		Boot();

@@ -163,4 +163,33 @@ public class GroceryAnimTests : PlayerTest
 		milk.groceryAnim.StopBodyAnim(ReactionType.Nervous);
 		Assert.False(animation.isPlaying);
 	}
+
+	[Fact]
+	public void TheFaceTakesTheOffsetsOfItsFaceAnimationWhileItPlays()
+	{
+		StartManagers();
+		GameObject go = SceneObjects.Inactive("Milk", typeof(Animation));
+		new GameObject("Collision_Placement", typeof(BoxCollider)).transform.parent = go.transform;
+		GameObject face = new GameObject("Face");
+		face.transform.parent = go.transform;
+		// Two submeshes of 6 vertices, combined into one of 12 as the milk's face ranges need (eyes 0-5, mouth 6-11).
+		SkinnedMeshRenderer skin = face.AddComponent<SkinnedMeshRenderer>();
+		skin.sharedMesh = new Mesh { uv = new Vector2[6], subMeshCount = 2 };
+		BAG_GroceryAnim anim = go.AddComponent<BAG_GroceryAnim>();
+		anim.faceObj = face;
+		anim.faceStates = new[] { new FaceState { name = "Worried", eyeOffset = new Vector2(0.25f, 0f), mouthOffset = new Vector2(0f, 0.5f) } };
+		anim.nervousAnim.faceName = "Worried";
+		anim.nervousAnim.duration = 0.5f;
+		go.AddComponent<BAG_Grocery>().groceryData = new GroceryData { groceryType = GroceryType.MILK };
+		go.SetActive(true);
+		Player.RunFrame();
+
+		anim.PlayFaceAnim(ReactionType.Nervous);
+		Player.RunFrame();
+		Assert.Equal(new Vector2(0.25f, 0f), skin.sharedMesh.uv[5]);
+		Assert.Equal(new Vector2(0f, 0.5f), skin.sharedMesh.uv[11]);
+		Player.RunSeconds(0.6f);
+		Assert.Equal(Vector2.zero, skin.sharedMesh.uv[11]);
+		Assert.Empty(Player.Errors);
+	}
 }

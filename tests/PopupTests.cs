@@ -62,6 +62,28 @@ public class PopupTests : PlayerTest
 	}
 
 	[Fact]
+	public void PullingTheRibbonOfTheRewardGiftShowsItsMessage()
+	{
+		StartManagers();
+		BAG_RewardPopup reward = PopupManager.PopUp_Show_Reward(PopupManager.RewardType.Stars, "20", "Unlocked", null, Vector3.one,
+			"New pack", "Try it", "Not now", null, null, null, null);
+		Player.RunFrames(2);
+		// The panel's bring-in transition, set in the editor, grows the popup from the 0 that its Start sets.
+		reward.transform.localScale = Vector3.one;
+		Assert.False(reward.messageLabel.gameObject.activeInHierarchy);
+
+		Vector3 ribbon = reward.pullCollider.bounds.center;
+		SceneObjects.Finger(TouchPhase.Began, ribbon);
+		SceneObjects.Finger(TouchPhase.Moved, ribbon + Vector3.down * 2f);
+		SceneObjects.Finger(TouchPhase.Ended, ribbon + Vector3.down * 2f);
+		Input.touchesValue = new Touch[0];
+		Player.RunSeconds(1f);
+		Assert.True(reward.messageLabel.gameObject.activeInHierarchy);
+		Assert.Equal("New pack", reward.messageLabel.Text);
+		Assert.False(reward.congratsGO.activeInHierarchy);
+	}
+
+	[Fact]
 	public void TheLoadingPanelCallsBackOnceShown()
 	{
 		StartManagers();

@@ -30,6 +30,18 @@ public static class SceneObjects
 
 	private class Runner : MonoBehaviour { }
 
+	/// One frame of a finger (and the mouse, which the desktop player reads while dragging) over the world
+	/// point, for the main camera, which looks straight along z.
+	public static void Finger(TouchPhase phase, Vector3 world)
+	{
+		Vector3 origin = Camera.main.ScreenToWorldPoint(Vector3.zero);
+		Vector3 unit = Camera.main.ScreenToWorldPoint(Vector3.one) - origin;
+		Vector3 p = new Vector3((world.x - origin.x) / unit.x, (world.y - origin.y) / unit.y, 0);
+		Input.mousePositionValue = p;
+		Input.touchesValue = new[] { new Touch { fingerId = 0, phase = phase, position = p } };
+		Player.RunFrame();
+	}
+
 	/// A grocery from tests/Scenes let go at cell (x, y) of the current bag, as a drop from the drag does.
 	public static BAG_Grocery Bagged(string assetFile, float x, float y)
 	{

@@ -147,9 +147,9 @@ public abstract class EZAnimation
 		{
 			case ANIM_MODE.From: end = current; return dest;
 			case ANIM_MODE.By:
-				Vector3 s = begin ?? current;
-				end = s + dest;
-				return s;
+				// From where it is now: by dest, or by dest - begin where a begin is given.
+				end = current + (begin.HasValue ? dest - begin.Value : dest);
+				return current;
 			default:
 				end = dest;
 				return begin ?? current;
@@ -162,9 +162,9 @@ public abstract class EZAnimation
 		{
 			case ANIM_MODE.From: end = current; return dest;
 			case ANIM_MODE.By:
-				Color s = begin ?? current;
-				end = s + dest;
-				return s;
+				// From where it is now: by dest, or by dest - begin where a begin is given.
+				end = current + (begin.HasValue ? dest - begin.Value : dest);
+				return current;
 			default:
 				end = dest;
 				return begin ?? current;

@@ -65,11 +65,15 @@ namespace UnityEngine
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
 		{
 			List<Vector3> v = new List<Vector3>();
+			List<Vector2> u = new List<Vector2>();
 			foreach (CombineInstance c in combine)
 			{
-				if (c.mesh != null) v.AddRange(c.mesh.vertices);
+				if (c.mesh == null) continue;
+				v.AddRange(c.mesh.vertices);
+				u.AddRange(c.mesh.uv);
 			}
 			vertices = v.ToArray();
+			uv = u.ToArray();
 		}
 	}
 
@@ -169,13 +173,53 @@ namespace UnityEngine
 		public void AddForce(Vector3 force, ForceMode mode) { }
 	}
 
-	/// Physics does not simulate: casts hit nothing.
+	/// Physics does not simulate: casts test the ray against the world bounds of the enabled colliders of
+	/// active objects on the mask's layers, nearest first.
 	public static class Physics
 	{
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask) { hit = new RaycastHit(); return false; }
-		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance, int layerMask) { return new RaycastHit[0]; }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask)
+		{
+			RaycastHit[] hits = SphereCastAll(ray, 0f, distance, layerMask);
+			hit = hits.Length > 0 ? hits[0] : new RaycastHit();
+			return hits.Length > 0;
+		}
+
+		/// Each collider's bounds grown by the radius.
+		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance, int layerMask)
+		{
+			List<RaycastHit> hits = new List<RaycastHit>();
+			foreach (Collider c in (Collider[])Object.FindObjectsOfType(typeof(Collider)))
+			{
+				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+				Bounds b = c.bounds;
+				b.extents += Vector3.one * radius;
+				float d = Entry(ray, b);
+				if (d <= distance) hits.Add(new RaycastHit { collider = c, distance = d, point = ray.origin + ray.direction * d });
+			}
+			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+			return hits.ToArray();
+		}
+
+		/// How far along the ray it enters the box (0 from inside), or infinity where it misses.
+		private static float Entry(Ray ray, Bounds b)
+		{
+			float near = 0f, far = float.PositiveInfinity;
+			for (int i = 0; i < 3; i++)
+			{
+				float o = ray.origin[i], dir = ray.direction[i];
+				if (dir == 0f)
+				{
+					if (o < b.min[i] || o > b.max[i]) return float.PositiveInfinity;
+					continue;
+				}
+				float t1 = (b.min[i] - o) / dir, t2 = (b.max[i] - o) / dir;
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
+			}
+			return near <= far ? near : float.PositiveInfinity;
+		}
 	}
 
 	public class Camera : Behaviour
