@@ -76,6 +76,20 @@ public class FrontendTests : PlayerTest
 	}
 
 	[Fact]
+	public void ALockedPackTellsTheStarsStillNeeded()
+	{
+		Boot();
+		Screen<BAG_MainMenu>().playButton.Tap();
+		WaitForTransition(GameState.PACK_SELECT);
+		// Swiped to the second pack, Rampage, which needs 20 stars.
+		Screen<BAG_PackSelect>().packSelectScrollList.ScrollToItem(1, 0f);
+		PackSelectIcon[] icons = (PackSelectIcon[])Object.FindObjectsOfType(typeof(PackSelectIcon));
+		System.Array.Find(icons, i => i.GetPack() == Managers.Game.shiftPacks[1]).tapButton.Tap();
+		Assert.Equal("Earn 20 more stars to open Rampage, or unlock the full game.", PopupManager.popupIAP.messageLabel.Text);
+		Assert.Equal("Unlock", PopupManager.popupIAP.rightButton.Text);
+	}
+
+	[Fact]
 	public void TheDoorsOpenForPackSelectAndCloseBackOnTheMainMenu()
 	{
 		Boot();

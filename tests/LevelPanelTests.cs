@@ -81,6 +81,21 @@ public class LevelPanelTests : PlayerTest
 		Assert.Contains(results.GetComponentsInChildren<SpriteText>(), l => l.Text == "500");
 		Assert.False(results.medalsComponent.silverMedal.GetComponentInChildren<PackedSprite>().IsHidden());
 	}
+
+	[Fact]
+	public void ALevelFailedOnTimeShowsWhyInItsResults()
+	{
+		Level();
+		GameObject.Find("TimeLimit").GetComponent<BAG_GoalTimeLimit>().progressionResult = ProgressionResult.Block_Progression_OnFailure;
+		intro.playButton.Tap();
+		Assert.True(Player.RunUntil(() => Object.FindObjectOfType(typeof(BAG_Results)) != null, 30 * 60));
+		BAG_Results results = (BAG_Results)Object.FindObjectOfType(typeof(BAG_Results));
+		Assert.True(Player.RunUntil(() => results.replayButton.controlIsEnabled, 30 * 30));
+		Player.RunFrames(2);
+
+		Assert.Equal("Time ran out.", results.failureLabel.Text);
+		Assert.False(Managers.Game.shiftPacks[0].IsShiftUnlocked(1));
+	}
 }
 
 public class TutorialFadeTests : PlayerTest

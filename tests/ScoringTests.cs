@@ -24,6 +24,7 @@ public class ScoringTests : PlayerTest
 		// The last four added within 3 s pay the speed bagger bonus, and its queue starts again.
 		for (int i = 0; i < 3; i++) Add(milk, 0.5f);
 		Assert.Equal(70f + 250f, goal.goalValue);
+		Assert.Contains((BAG_TextEffect[])Object.FindObjectsOfType(typeof(BAG_TextEffect)), e => e.GetComponent<SpriteText>().Text == "Speed Bagger!\n+250");
 		for (int i = 0; i < 3; i++) Add(milk, 0.5f);
 		Assert.Equal(100f + 250f, goal.goalValue);
 
