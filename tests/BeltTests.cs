@@ -56,6 +56,7 @@ public class BeltTests : PlayerTest
 		Play();
 		Player.RunSeconds(6f);
 		Assert.Equal(new[] { GroceryType.MILK, GroceryType.EGGS, GroceryType.MILK }, fell);
+		Assert.Empty(Player.Errors);
 	}
 
 	[Fact]

@@ -51,6 +51,7 @@ public class GroupingTests : PlayerTest
 		Player.RunSeconds(1f);
 		Assert.Equal(1, breakfast.levelTriggerCount);
 		Assert.True(goal.MedalConditionsMet());
+		Assert.Contains((BAG_TextEffect[])Object.FindObjectsOfType(typeof(BAG_TextEffect)), e => e.GetComponent<SpriteText>().Text == "Breakfast!\n+50");
 		Player.RunSeconds(1f);
 		Assert.Equal(10f + 20f + 20f + 50f, score.goalValue);
 

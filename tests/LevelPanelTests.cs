@@ -82,19 +82,49 @@ public class LevelPanelTests : PlayerTest
 		Assert.False(results.medalsComponent.silverMedal.GetComponentInChildren<PackedSprite>().IsHidden());
 	}
 
-	[Fact]
-	public void ALevelFailedOnTimeShowsWhyInItsResults()
+	/// Plays the level to its results, once their buttons take taps.
+	private BAG_Results Results()
 	{
-		Level();
-		GameObject.Find("TimeLimit").GetComponent<BAG_GoalTimeLimit>().progressionResult = ProgressionResult.Block_Progression_OnFailure;
 		intro.playButton.Tap();
 		Assert.True(Player.RunUntil(() => Object.FindObjectOfType(typeof(BAG_Results)) != null, 30 * 60));
 		BAG_Results results = (BAG_Results)Object.FindObjectOfType(typeof(BAG_Results));
 		Assert.True(Player.RunUntil(() => results.replayButton.controlIsEnabled, 30 * 30));
 		Player.RunFrames(2);
+		return results;
+	}
+
+	[Fact]
+	public void ALevelFailedOnTimeShowsWhyAndItsTimeLimitInItsResults()
+	{
+		Level();
+		GameObject.Find("TimeLimit").GetComponent<BAG_GoalTimeLimit>().progressionResult = ProgressionResult.Block_Progression_OnFailure;
+		BAG_Results results = Results();
 
 		Assert.Equal("Time ran out.", results.failureLabel.Text);
+		Assert.Equal("0:04", GameObject.Find("ResultsIcon(Clone)").GetComponentInChildren<SpriteText>().Text);
 		Assert.False(Managers.Game.shiftPacks[0].IsShiftUnlocked(1));
+	}
+
+	[Fact]
+	public void ALevelFailedOnItsBagCountShowsItAndTakesATapOnReplay()
+	{
+		Level();
+		// The level's end conditions also hold a bag count of none, which the bag finished at the end of time breaks.
+		BAG_GoalBagCount bagCount = new GameObject("BagCount").AddComponent<BAG_GoalBagCount>();
+		bagCount.maxNumBags = 0;
+		bagCount.progressionResult = ProgressionResult.Block_Progression_OnFailure;
+		BAG_BaseMode mode = Managers.Game.currentShift;
+		mode.endConditions = new[] { mode.endConditions[0], bagCount.gameObject };
+		mode.endConditionGoals = new[] { mode.endConditionGoals[0], bagCount };
+		BAG_Results results = Results();
+
+		Assert.Equal("You used too many bags.", results.failureLabel.Text);
+		Assert.Equal("0", GameObject.Find("ResultsBagCount(Clone)").GetComponentInChildren<SpriteText>().Text);
+		string reloaded = null;
+		Player.LevelLoaded += level => reloaded = level;
+		results.replayButton.Tap();
+		Assert.True(Player.RunUntil(() => reloaded != null, 90));
+		Assert.Equal("BAG_Standard_01", reloaded);
 	}
 }
 
