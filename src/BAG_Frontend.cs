@@ -8,7 +8,7 @@ public class BAG_Frontend : MonoBehaviour {
   public UIPanelManager panelManager;
 
   /// <summary>
-  /// Outside kickstart and main menu the doors start already 10 units apart, that is open.
+  /// Outside GAME_INIT and MAIN_MENU the doors start already 10 units apart, that is open.
   /// </summary>
   private void Awake() {
     if(Managers.Game.gameState != GameState.GAME_INIT && 

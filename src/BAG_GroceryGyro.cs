@@ -30,13 +30,13 @@ public class BAG_GroceryGyro : MonoBehaviour
 		{
 			Vector3 accel = Input.acceleration;
 
-			// The angle is given the sign of the change in y from the first reading, so tilting
-			// either way gives opposite x gravity.
+			// The angle is given the sign of the turn from the first reading (the z of their cross
+			// product), so tilting either way gives opposite x gravity.
 			float accelAngle = Vector3.Angle(initialReading, accel);
 			Vector3 tempAnglz = Vector3.Cross(initialReading, accel);
 			tempAnglz.Normalize();
 			float signedTempAnglz = 0;
-			signedTempAnglz = initialReading.y - accel.y;
+			signedTempAnglz = tempAnglz.z;
 			if(signedTempAnglz != 0)
 			{
 				accelAngle *= signedTempAnglz/Mathf.Abs(signedTempAnglz);

@@ -253,6 +253,7 @@ public class BAG_Intro : MonoBehaviour {
 			// hits nothing is ignored too.
 			if (ptr.targetObj != null && ptr.targetObj.GetType() != typeof(UIButton)) {
 				Managers.Gui.PlayForwardButtonPress();
+				Managers.EZGUI.RemoveMouseTouchPtrListener(OnTouchDelegate);
 				StartCoroutine(Hide());
 				AdvertManager.Banner_Hide();
 			}

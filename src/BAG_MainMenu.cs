@@ -101,7 +101,7 @@ public class BAG_MainMenu : MonoBehaviour
 		optionsButtonPanel.transform.localScale = Vector3.zero;
 		infoButtonPanel.transform.localScale = Vector3.zero;
 
-		// Coming from the brand splash, the doors shut instantly and the screen fades in after a
+		// Coming from GAME_INIT, the doors shut instantly and the screen fades in after a
 		// 0.1s pause. Coming from pack select, the doors close over one second instead.
 		if(fromState == GameState.GAME_INIT)
 		{

@@ -641,7 +641,7 @@ public class BAG_Results : MonoBehaviour
 		
 		PopupManager.PopUp_Show_Loading();
 		
-		// Arcade, Rampage and Puzzle levels return to level selection; other level types return to
+		// Standard, Rampage and Puzzle levels return to level selection; other level types return to
 		// pack selection.
 		if(Managers.Game.currentShift.levelType == LevelType.Standard 
 			|| Managers.Game.currentShift.levelType == LevelType.Rampage

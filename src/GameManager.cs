@@ -97,7 +97,7 @@ public class GameManager : MonoBehaviour
         if(Application.loadedLevelName != "BAG_Frontend" || forceLevelReload) //only load the level if we need to (if not from main menu, or if explicitly told to)
             yield return StartCoroutine(DoLoadFrontend());
 
-        // Coming from NONE means the game has just started, so the menu intro plays once before
+        // Coming from GAME_INIT means the game has just started, so the menu intro plays once before
         // the looping theme.
         if (fromState == GameState.GAME_INIT)
         {

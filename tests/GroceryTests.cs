@@ -113,10 +113,14 @@ public class GroceryTests : PlayerTest
 		gyro.SetAffectedGroceries(new System.Collections.Generic.List<GroceryData> { cereal.groceryData, cereal.groceryData });
 		Assert.Single(gyro.affectedGroceries);
 		Player.RunFrame();
-		Input.accelerationValue = new Vector3(-0.5f, -0.86f, 0f);
+		// 30 degrees to the left pulls to the left, 30 degrees to the right as far to the right.
+		Input.accelerationValue = new Vector3(-0.5f, -0.866f, 0f);
 		Player.RunFrame();
-		Assert.True(cereal.gravity.x < 0f);
+		Assert.Equal(-20f, cereal.gravity.x, 1);
 		Assert.Equal(Physics.gravity.y, cereal.gravity.y, 3);
+		Input.accelerationValue = new Vector3(0.5f, -0.866f, 0f);
+		Player.RunFrame();
+		Assert.Equal(20f, cereal.gravity.x, 1);
 		gyro.enabled = false;
 		Assert.Equal(Physics.gravity, cereal.gravity);
 	}

@@ -29,6 +29,11 @@ public class LevelPanelTests : PlayerTest
 		Managers.EZGUI.SendPointerEvent(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP, targetObj = somewhere });
 		Assert.True(Player.RunUntil(() => Managers.Game.currentShift.gameplayState == GameplayState.PLACEMENT, 60));
 		Assert.True(intro == null || !intro.gameObject.activeSelf);
+
+		// Once play has started, a tap is the game's again: the intro no longer hides and stops input.
+		Managers.EZGUI.SendPointerEvent(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP, targetObj = somewhere });
+		Player.RunSeconds(1f);
+		Assert.True(Managers.Game.inputActive);
 	}
 
 	[Fact]
