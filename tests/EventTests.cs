@@ -6,20 +6,20 @@ public class EventTests : PlayerTest
 	[Fact]
 	public void ListenersHearTheirKindOnlyAndNotAfterRemoval()
 	{
-		EventManager events = new EventManager();
+		StartManagers();
 		List<string> heard = new List<string>();
-		OnEventDelegate onAdded = e => heard.Add("added " + e.userInfo);
-		OnEventDelegate onPaused = e => heard.Add("paused " + e.userInfo);
-		events.AddListener(onAdded, EventKind.EventGroceryAdded);
-		events.AddListener(onPaused, EventKind.EventGamePaused);
+		OnEventDelegate onAdded = e => heard.Add("added " + ((EventGroceryAdded)e).groceryData.groceryType);
+		OnEventDelegate onBroken = e => heard.Add("broken " + ((EventGroceryBroken)e).groceryData.groceryType);
+		Managers.Events.AddListener(onAdded, EventKind.EventGroceryAdded);
+		Managers.Events.AddListener(onBroken, EventKind.EventGroceryBroken);
 
-		events.FireEvent(new EventBase(EventKind.EventGamePaused, true));
-		events.FireEvent(new EventBase(EventKind.EventBagFinished, 1));
-		events.RemoveListener(onPaused, EventKind.EventGamePaused);
-		events.RemoveListener(onPaused, EventKind.EventGamePaused);
-		events.FireEvent(new EventBase(EventKind.EventGamePaused, false));
-		events.FireEvent(new EventBase(EventKind.EventGroceryAdded, 2));
+		Managers.Events.FireEvent(new EventGroceryBroken(new GroceryData { groceryType = GroceryType.EGGS }));
+		Managers.Events.FireEvent(new EventGroceryFellOffConveyor(new GroceryData { groceryType = GroceryType.MILK }));
+		Managers.Events.RemoveListener(onBroken, EventKind.EventGroceryBroken);
+		Managers.Events.RemoveListener(onBroken, EventKind.EventGroceryBroken);
+		Managers.Events.FireEvent(new EventGroceryBroken(new GroceryData { groceryType = GroceryType.EGGS }));
+		Managers.Events.FireEvent(new EventGroceryAdded(new GroceryData { groceryType = GroceryType.MILK }));
 
-		Assert.Equal(new[] { "paused True", "added 2" }, heard);
+		Assert.Equal(new[] { "broken EGGS", "added MILK" }, heard);
 	}
 }

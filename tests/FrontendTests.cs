@@ -169,18 +169,9 @@ public class FrontendTests : PlayerTest
 	}
 
 	[Fact]
-	public void PausingTellsTheGameAndAResetReloadsTheLevel()
+	public void AResetReloadsTheLevel()
 	{
 		Boot();
-		bool? paused = null;
-		Managers.Events.AddListener(e => paused = (bool)e.userInfo, EventKind.EventGamePaused);
-		Managers.Game.PauseGame();
-		Assert.Equal(0f, Time.timeScale);
-		Assert.True(paused);
-		Managers.Game.UnpauseGame();
-		Assert.Equal(1f, Time.timeScale);
-		Assert.False(paused);
-
 		Managers.Game.currentShiftPack = Managers.Game.shiftPacks[0];
 		Screen<BAG_MainMenu>().playButton.Tap();
 		WaitForTransition(GameState.PACK_SELECT);

@@ -84,25 +84,28 @@ public class GroceryTests : PlayerTest
 	}
 
 	[Fact]
-	public void GlowGoalsKeepTheirGroceriesGlowingInTheirColour()
+	public void GlowGoalsLightTheirGroceriesInTheirColourAndTheBreakGoalSkipsBrokenOnes()
 	{
 		BAG_Grocery cereal = Cereal();
 		Material own = cereal.bodyRenderer.material;
-		BAG_ObjectGlow first = cereal.gameObject.AddComponent<BAG_ObjectGlow>();
-		first.glowColor = Color.blue;
-		first.SetGlowingObj(cereal.bodyRenderer);
-		Assert.Equal(Color.blue, cereal.bodyRenderer.material.color);
-		BAG_ObjectGlow second = cereal.gameObject.AddComponent<BAG_ObjectGlow>();
-		second.glowColor = Color.red;
-		second.SetGlowingObj(cereal.bodyRenderer);
-		Player.RunSeconds(0.5f);
+		GameObject goals = SceneObjects.Inactive("Goals", typeof(BAG_GoalDontBreakGrocery), typeof(BAG_GoalBreakGrocery));
+		BAG_GoalDontBreakGrocery keep = goals.GetComponent<BAG_GoalDontBreakGrocery>();
+		keep.shouldTargetsGlow = true;
+		keep.groceryToAvoidBreaking = GroceryType.CEREAL;
+		BAG_GoalBreakGrocery smash = goals.GetComponent<BAG_GoalBreakGrocery>();
+		smash.shouldTargetsGlow = true;
+		smash.groceryToBreak = GroceryType.CEREAL;
+		goals.SetActive(true);
 
-		Object.Destroy(second);
-		Player.RunFrame();
+		Managers.Events.FireEvent(new EventBase(EventKind.EventGrocerySpawned, cereal));
+		Assert.Equal(new[] { Color.blue, Color.red }, System.Array.ConvertAll(cereal.GetComponents<BAG_ObjectGlow>(), g => g.glowColor));
 		Assert.NotSame(own, cereal.bodyRenderer.material);
-		Object.Destroy(first);
-		Player.RunFrame();
-		Assert.Same(own, cereal.bodyRenderer.material);
+		Assert.Equal(Color.red, cereal.bodyRenderer.material.color);
+
+		BAG_Grocery broken = SceneObjects.Place<BAG_Grocery>("Cereal.prefab", new Vector3(4, 1, 0));
+		broken.groceryData.isBroken = true;
+		Managers.Events.FireEvent(new EventBase(EventKind.EventGrocerySpawned, broken));
+		Assert.Equal(new[] { Color.blue }, System.Array.ConvertAll(broken.GetComponents<BAG_ObjectGlow>(), g => g.glowColor));
 	}
 
 	[Fact]

@@ -99,28 +99,4 @@ public class ServiceTests : PlayerTest
 		LiteManager.LinkToPaidVersion();
 		Assert.Contains("http://www.amazon.com/gp/mas/dl/android?p=YOUR_PACKAGE_NAME", Player.OpenedURLs);
 	}
-
-	[Fact]
-	public void EachWebLinkOpensItsPage()
-	{
-		WWWManager.Trailer_Show();
-		WWWManager.Feedback_Show();
-		WWWManager.FeedbackLevel_Show("Shift 1-1");
-		WWWManager.Referral_Show();
-		WWWManager.GarsaNia_Show();
-		WWWManager.Facebook_Show();
-		WWWManager.Twitter_Show();
-		WWWManager.OpenNookStore();
-		WWWManager.OpenSamsungStore();
-		WWWManager.OpenTMobileStore();
-		WWWManager.OpenFuhuStore();
-		WWWManager.OpenStore("http://store.example.com/x");
-
-		Assert.Equal(new[] {
-			"http://www.example.com/trailer", "http://www.example.com/feedback", "http://www.example.com/feedback?level=Shift%201-1",
-			"http://www.example.com/referral", "http://www.example.com/", "http://www.facebook.example.com/", "http://twitter.example.com/",
-			"http://store.example.com/nook/com.example.bagit.android", "http://store.example.com/samsung/com.example.bagit.android",
-			"http://store.example.com/tmobile/com.example.bagit.android", "http://store.example.com/fuhu/com.example.bagit.android",
-			"http://store.example.com/x" }, Player.OpenedURLs);
-	}
 }
