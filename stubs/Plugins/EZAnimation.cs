@@ -90,8 +90,6 @@ public abstract class EZAnimation
 	/// Stops where it is, without the end delegate.
 	public void Stop() { running = false; }
 
-	public bool Running { get { return running; } }
-
 	#region Easing curves (time, start, change, duration)
 
 	public static float linear(float t, float b, float c, float d) { return c * t / d + b; }

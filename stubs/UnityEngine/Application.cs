@@ -41,10 +41,7 @@ namespace UnityEngine
 
 		public static bool isLoadingLevel { get { return Player.IsLoadingLevel; } }
 
-		/// Stand-in only: what Application.systemLanguage answers.
-		public static SystemLanguage systemLanguageValue = SystemLanguage.English;
-
-		public static SystemLanguage systemLanguage { get { return systemLanguageValue; } }
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
 		public static void LoadLevel(string name) { Player.LoadLevel(name); }
 
@@ -75,7 +72,6 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void Break() { }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }

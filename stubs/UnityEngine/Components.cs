@@ -1,6 +1,5 @@
-// Stand-in for the Unity engine's rendering, physics, audio and animation components: they hold state only.
+// Stand-in for the Unity engine's rendering, physics, audio and animation components: they hold state only; physics casts test colliders' bounds.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -45,22 +44,11 @@ namespace UnityEngine
 		public Mesh sharedMesh;
 	}
 
-	public class MeshFilter : Component
-	{
-		public Mesh sharedMesh;
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
-	}
-
 	public class Mesh : Object
 	{
 		public Vector3[] vertices = new Vector3[0];
 		public Vector2[] uv = new Vector2[0];
-		public int[] triangles = new int[0];
-		public Color[] colors = new Color[0];
 		public int subMeshCount = 1;
-		public Bounds bounds;
-
-		public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; colors = new Color[0]; }
 
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
 		{
@@ -81,10 +69,7 @@ namespace UnityEngine
 	{
 		public Mesh mesh;
 		public int subMeshIndex;
-		public Matrix4x4 transform;
 	}
-
-	public struct Matrix4x4 { }
 
 	public class Collider : Component
 	{
@@ -118,17 +103,6 @@ namespace UnityEngine
 		{
 			get { return WorldBox(transform, center, size); }
 		}
-	}
-
-	public class SphereCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-	}
-
-	public class MeshCollider : Collider
-	{
-		public Mesh sharedMesh;
 	}
 
 	public class Collision
@@ -226,9 +200,7 @@ namespace UnityEngine
 	{
 		public float orthographicSize = 5f;
 		public bool orthographic;
-		public float depth;
 		public Color backgroundColor;
-		public Rect rect = new Rect(0, 0, 1, 1);
 
 		public static Camera main
 		{
@@ -263,8 +235,6 @@ namespace UnityEngine
 	public class AudioListener : Behaviour
 	{
 		public AudioVelocityUpdateMode velocityUpdateMode;
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	/// Audio holds state only: a clip plays for its length, which is 0 for the blank clips.
@@ -275,7 +245,6 @@ namespace UnityEngine
 		public float pitch = 1f;
 		public bool loop;
 		public bool mute;
-		public int priority = 128;
 		private bool playing;
 		private bool paused;
 		private float startedAt;
@@ -293,70 +262,29 @@ namespace UnityEngine
 		}
 
 		public void Play() { playing = true; paused = false; startedAt = Time.time; }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { playing = false; paused = false; }
 		public void Pause() { if (playing) paused = true; }
-		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float volumeScale) { }
 	}
 
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-
-	public class AnimationState
-	{
-		public string name;
-		public AnimationClip clip;
-		public float speed = 1f;
-		public float time;
-		public float weight;
-		public bool enabled;
-		public int layer;
-		public WrapMode wrapMode;
-		public float length { get { return clip != null ? clip.length : 0f; } }
-	}
-
 	/// Animation holds state only.
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
 		public WrapMode wrapMode;
-		private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		private readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
 		private string playingName;
-
-		public AnimationState this[string name]
-		{
-			get
-			{
-				if (!states.TryGetValue(name, out AnimationState s))
-				{
-					s = new AnimationState { name = name };
-					states[name] = s;
-				}
-				return s;
-			}
-		}
 
 		public bool isPlaying { get { return playingName != null; } }
 
 		public bool IsPlaying(string name) { return playingName == name; }
 
 		public bool Play() { playingName = clip != null ? clip.name : ""; return true; }
-		public bool Play(string name) { playingName = name; this[name].enabled = true; return true; }
-		public bool Play(string name, PlayMode mode) { return Play(name); }
-		public void CrossFade(string name) { Play(name); }
-		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public void CrossFade(string name, float fadeLength, PlayMode mode) { Play(name); }
-		public void Blend(string name, float targetWeight = 1f, float fadeLength = 0.3f)
-		{
-			this[name].weight = targetWeight;
-			Play(name);
-		}
+		public bool Play(string name) { playingName = name; return true; }
+		public void Blend(string name, float targetWeight = 1f, float fadeLength = 0.3f) { Play(name); }
 		public void Stop() { playingName = null; }
 		public void Stop(string name) { if (playingName == name) playingName = null; }
-		public void Sample() { }
-		public void AddClip(AnimationClip c, string name) { this[name].clip = c; }
-		public IEnumerator GetEnumerator() { return new List<AnimationState>(states.Values).GetEnumerator(); }
+		public void AddClip(AnimationClip c, string name) { clips[name] = c; }
 	}
 }

@@ -55,9 +55,6 @@ namespace UnityEngine
 
 		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.methodName == methodName); }
 
-
-		public static void print(object message) { Debug.Log(message); }
-
 		internal void RunInvokes()
 		{
 			foreach (PendingInvoke i in invokes.ToArray())
@@ -97,10 +94,6 @@ namespace UnityEngine
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{

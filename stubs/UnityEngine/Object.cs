@@ -38,8 +38,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj, float delay) { Player.QueueDestroy(obj, delay); }
 
-		public static void DestroyImmediate(Object obj) { Player.DestroyNow(obj); }
-
 		public static void DestroyObject(Object obj) { Destroy(obj); }
 
 		public static void DestroyObject(Object obj, float delay) { Destroy(obj, delay); }
@@ -216,8 +214,6 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
@@ -230,18 +226,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
 		}
-
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			foreach (Component c in transform.GetComponentsInChildren(typeof(MonoBehaviour), false))
-			{
-				Player.Call((MonoBehaviour)c, methodName, value);
-			}
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.DontRequireReceiver); }
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SampleAnimation(AnimationClip clip, float time) { }
 
@@ -301,12 +285,7 @@ namespace UnityEngine
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return gameObjectValue.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return gameObjectValue.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName) { gameObjectValue.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { gameObjectValue.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { gameObjectValue.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObjectValue.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { gameObjectValue.BroadcastMessage(methodName); }
-		public bool CompareTag(string t) { return gameObjectValue.tag == t; }
 	}
 
 	public class Behaviour : Component
@@ -340,7 +319,4 @@ namespace UnityEngine
 		internal readonly Type type;
 		public RequireComponent(Type type) { this.type = type; }
 	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public class ExecuteInEditMode : Attribute { }
 }

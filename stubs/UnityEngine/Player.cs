@@ -352,7 +352,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float timeScale { get; set; } = 1f;
-		public static float realtimeSinceStartup { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float timeSinceLevelLoad { get { return timeSinceLevelLoadValue; } }
 		public static int frameCount { get; private set; }
@@ -361,7 +360,6 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledDeltaTime = frame;
-			realtimeSinceStartup += frame;
 			deltaTime = frame * timeScale;
 			time += deltaTime;
 			timeSinceLevelLoadValue += deltaTime;
@@ -372,7 +370,6 @@ namespace UnityEngine
 			deltaTime = 0;
 			time = 0;
 			timeScale = 1f;
-			realtimeSinceStartup = 0;
 			unscaledDeltaTime = 0;
 			timeSinceLevelLoadValue = 0;
 			frameCount = 0;

@@ -128,10 +128,6 @@ namespace UnityEngine
 			rotation = q * rotation;
 		}
 
-		public void LookAt(Vector3 target) { }
-
-		public void LookAt(Transform target) { }
-
 		/// Finds a descendant by a path of child names ("A/B").
 		public Transform Find(string path)
 		{
