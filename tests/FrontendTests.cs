@@ -90,10 +90,13 @@ public class FrontendTests : PlayerTest
 	}
 
 	[Fact]
-	public void TheDoorsOpenForPackSelectAndCloseBackOnTheMainMenu()
+	public void TheDoorsCarryTheirTextureOpenForPackSelectAndCloseBackOnTheMainMenu()
 	{
 		Boot();
 		BAG_Frontend frontend = Screen<BAG_Frontend>();
+		// On the first boot the managers made in the frontend's Awake start first, so the frontend bundle is loaded for its doors.
+		Assert.Equal("BAG_UI_Main_Door", frontend.leftDoorSprite.renderer.material.mainTexture.name);
+		Assert.Equal("BAG_UI_Main_Door", frontend.rightDoorSprite.renderer.material.mainTexture.name);
 		Screen<BAG_MainMenu>().playButton.Tap();
 		WaitForTransition(GameState.PACK_SELECT);
 		Player.RunSeconds(1.5f);

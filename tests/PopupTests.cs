@@ -68,8 +68,6 @@ public class PopupTests : PlayerTest
 		BAG_RewardPopup reward = PopupManager.PopUp_Show_Reward(PopupManager.RewardType.Stars, "20", "Unlocked", null, Vector3.one,
 			"New pack", "Try it", "Not now", null, null, null, null);
 		Player.RunFrames(2);
-		// The panel's bring-in transition, set in the editor, grows the popup from the 0 that its Start sets.
-		reward.transform.localScale = Vector3.one;
 		Assert.False(reward.messageLabel.gameObject.activeInHierarchy);
 
 		Vector3 ribbon = reward.pullCollider.bounds.center;

@@ -287,6 +287,9 @@ public class UIPanelBase : MonoBehaviour
 {
 	public delegate void TransitionCompleteDelegate(UIPanelBase panel, EZTransition transition);
 
+	/// The scale that the view gives its bring-in transition to end at; with none the panel keeps its scale.
+	public Vector3? bringInScale;
+
 	[NonSerialized] private TransitionCompleteDelegate tempDelegates;
 	[NonSerialized] private EZTransition bringIn;
 	[NonSerialized] private EZTransition dismiss;
@@ -313,8 +316,10 @@ public class UIPanelBase : MonoBehaviour
 		t = dismiss = new EZTransition(() => Ended(t));
 	}
 
+	/// The stand-in's transition lasts one frame, so a bring-in reaches its view's scale as it ends.
 	private void Ended(EZTransition t)
 	{
+		if (t == bringIn && bringInScale.HasValue) transform.localScale = bringInScale.Value;
 		TransitionCompleteDelegate d = tempDelegates;
 		tempDelegates = null;
 		d?.Invoke(this, t);

@@ -206,8 +206,9 @@ namespace UnityEngine
 			if (!mb.awakened)
 			{
 				mb.awakened = true;
-				mb.wakeOrder = ++wakeCount;
 				Call(mb, "Awake", null);
+				// Start is queued once the script is enabled, after its Awake: one made during this Awake starts first.
+				mb.wakeOrder = ++wakeCount;
 			}
 			if (mb.enabledValue && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, "OnEnable", null);
 		}
