@@ -404,7 +404,7 @@ public class BAG_Profile
 	public float Rating_Time_Get()
 	{
 		float result = 0.0f;
-		if( saveData.HasKey( RATING_STATE ) )
+		if( saveData.HasKey( RATING_TIME ) )
 			result = saveData.GetFloat( RATING_TIME );
 
 		return result;

@@ -34,10 +34,48 @@ public class MoneyManagerStoreKit
     {
         List<string> l_List = new List<string>();
 
+        if (BuildSettings.BuildTarget == HVBuildTarget.iPhone || BuildSettings.BuildTarget == HVBuildTarget.iOSUniversal)
+        {
+            GameObject go = new GameObject("StoreKitManager");
+            go.transform.parent = Managers.instance.transform;
+
+            MoneyManagerStoreKit.manager = go.AddComponent<StoreKitManager>();
+            StoreKitManager.productListReceived = MoneyManagerStoreKit.Event_Synced;
+            StoreKitManager.productListRequestFailed = MoneyManagerStoreKit.Event_SyncedFail;
+
+            MoneyManagerStoreKit.PRODUCTS.IOSAdjust();
+            l_List.AddRange(MoneyManagerStoreKit.PRODUCTS.values);
+
+            StoreKitBinding.requestProductData(l_List.ToArray());
+        }
     }
 
     public static void Purchase(MoneyManager.Product pProduct)
     {
+        string l_String = MoneyManagerStoreKit.PRODUCTS.ValueFromProduct(pProduct);
+
+        if (!MoneyManagerStoreKit.busy && l_String != null)
+        {
+            Util.Log(">>> STORE KIT: Purchase: " + l_String);
+
+            MoneyManagerStoreKit.busy = true;
+
+            StoreKitManager.purchaseSuccessful = delegate(string pProductID) {
+                MoneyManagerStoreKit.Event_Purchased(pProduct, true);
+            };
+            StoreKitManager.purchaseFailed = delegate(string pError) {
+                MoneyManagerStoreKit.Event_Purchased(pProduct, false);
+            };
+            StoreKitManager.purchaseCancelled = delegate(string pError) {
+                MoneyManagerStoreKit.Event_Purchased(pProduct, false);
+            };
+
+            StoreKitBinding.purchaseProduct(l_String, 1);
+        }
+        else
+        {
+            MoneyManagerStoreKit.Event_Purchased(pProduct, false);
+        }
     }
 
     private static void Event_Purchased(MoneyManager.Product pProduct, bool pSuccess)

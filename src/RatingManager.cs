@@ -151,6 +151,7 @@ public class RatingManager {
 								// show count.
 								ResetAndSave();
 								show = true;
+								sessionHasShown = true;
 								Show(pClosedCallback, messageIndex);
 							}
 						}

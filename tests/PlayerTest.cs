@@ -29,6 +29,8 @@ public abstract class PlayerTest : IDisposable
 
 	public virtual void Dispose()
 	{
+		// The game run ends as the player's does, its session with it.
+		Player.Quit();
 		BuildSettings.BuildVariant = variant;
 		BuildSettings.BuildTarget = target;
 		BuildSettings.BuildAdvertising = advertising;

@@ -20,6 +20,23 @@ public class PurchaseTests : PlayerTest
 	}
 
 	[Fact]
+	public void AnIPhoneBuildsPurchaseIsAnsweredUnpaidByStoreKit()
+	{
+		BuildSettings.BuildTarget = HVBuildTarget.iPhone;
+		StartManagers();
+		Player.RunFrames(2);
+		bool? answer = null;
+
+		MoneyManager.Purchase(MoneyManager.Product.Rampage, (product, success) => answer = success);
+		Assert.Null(answer);
+		Player.RunFrames(2);
+
+		Assert.False(answer);
+		Assert.Null(GameObject.Find("ProcessingIcon(Clone)"));
+		Assert.False(Managers.Game.shiftPacks[1].IsUnlocked());
+	}
+
+	[Fact]
 	public void APurchaseIsAnsweredByThisBuildsStoreOnly()
 	{
 		StartManagers();

@@ -66,6 +66,23 @@ public class ServiceTests : PlayerTest
 	}
 
 	[Fact]
+	public void TheRatePromptShowsOnceASessionAndMeasuresPlayFromItself()
+	{
+		StartManagers();
+		Managers.Profile.Analytics_SaveOnQuit(2.5f * 3600f);
+		Assert.True(RatingManager.Process(true, false, false, null));
+		// A new session with no play since the unanswered prompt.
+		RatingManager.Event_Session_Start();
+		Assert.False(RatingManager.Process(true, false, false, null));
+
+		// Enough play since the prompt brings it back, once in the session.
+		Managers.Profile.Analytics_SaveOnQuit(2.5f * 3600f);
+		Assert.True(RatingManager.Process(true, false, false, null));
+		Managers.Profile.Analytics_SaveOnQuit(2.5f * 3600f);
+		Assert.False(RatingManager.Process(true, false, false, null));
+	}
+
+	[Fact]
 	public void OnADesktopPlayerNoSocialPlatformTakesScores()
 	{
 		StartManagers();

@@ -39,17 +39,9 @@ public static class IABAndroid
 	public static void stopBillingService() { }
 }
 
-/// Hands the store's answers to the game one frame later, as the device would.
-public class IABAndroidManager : MonoBehaviour
+/// Hands a store's answers to the game one frame later, as the device would.
+public abstract class StoreAnswers : MonoBehaviour
 {
-	public static Action<bool> billingSupportedEvent;
-	public static Action<string> purchaseSucceededEvent;
-	public static Action<string> purchaseCancelledEvent;
-	public static Action<string> purchaseRefundedEvent;
-	public static Action<string> purchaseFailedEvent;
-	public static Action transactionsRestoredEvent;
-	public static Action<string> transactionRestoreFailedEvent;
-
 	private static readonly Queue<Action> answers = new Queue<Action>();
 
 	internal static void Answer(Action a) { answers.Enqueue(a); }
@@ -61,11 +53,40 @@ public class IABAndroidManager : MonoBehaviour
 	}
 }
 
-public class StoreKitProduct
+public class IABAndroidManager : StoreAnswers
 {
+	public static Action<bool> billingSupportedEvent;
+	public static Action<string> purchaseSucceededEvent;
+	public static Action<string> purchaseCancelledEvent;
+	public static Action<string> purchaseRefundedEvent;
+	public static Action<string> purchaseFailedEvent;
+	public static Action transactionsRestoredEvent;
+	public static Action<string> transactionRestoreFailedEvent;
 }
 
-public class StoreKitManager : MonoBehaviour
+public static class StoreKitBinding
+{
+	/// The store lists every product asked for.
+	public static void requestProductData(string[] productIdentifiers)
+	{
+		List<StoreKitProduct> products = new List<StoreKitProduct>();
+		foreach (string id in productIdentifiers) products.Add(new StoreKitProduct { productIdentifier = id });
+		StoreKitManager.Answer(() => StoreKitManager.productListReceived?.Invoke(products));
+	}
+
+	/// Nothing is sold here: every purchase is cancelled.
+	public static void purchaseProduct(string productIdentifier, int quantity)
+	{
+		StoreKitManager.Answer(() => StoreKitManager.purchaseCancelled?.Invoke(productIdentifier));
+	}
+}
+
+public class StoreKitProduct
+{
+	public string productIdentifier;
+}
+
+public class StoreKitManager : StoreAnswers
 {
 	public static Action<List<StoreKitProduct>> productListReceived;
 	public static Action<string> productListRequestFailed;
