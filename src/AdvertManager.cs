@@ -277,6 +277,7 @@ public class AdvertManager
 		if (centerBottomAdState == BannerAdState.Visible)
 		{
 			Banner_Hide();
+			Banner_CenterBottom_Init();
 			Banner_Show(BannerAdType.CenterBottom);
 		}
 	}

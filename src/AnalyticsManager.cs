@@ -278,6 +278,8 @@ public class AnalyticsManager {
     /// </summary>
     public static void Init() {
         state = AnalyticsState.Start;
+        stateTimeStart = DateTime.Now;
+        stateFramesStart = Time.frameCount;
         levelID = -1;
         Session_Start();
     }

@@ -5,6 +5,7 @@ public class SoundInstance
 {
     public int instanceID;
     public int userCount;
+    public bool paused; //set by PauseSound, so the source is not handed to another sound while it waits to resume
     public AudioSource audioSource;
 }
 
@@ -19,6 +20,7 @@ public class AudioManager : MonoBehaviour
     int musicSequenceIndex; //track in music sequence currently being played
     bool loopMusicSequence; //true if music sequence should constantly loop
     string musicSequenceName = string.Empty; //name of currently playing sequence. Empty string means no sequence is playing,
+    int crossfadeCount; //number of crossfades started; an older crossfade stops once a newer one has started
 
     SoundInstance[] sfxInstances; //avaliable sfx sources to use for a request. Allocated in advance
     const int initialSfxCount = 8;
@@ -221,6 +223,8 @@ public class AudioManager : MonoBehaviour
 
     public void PlayMusic(AudioClip musicClip, bool loop, float crossfadeTime)
     {
+        musicSequenceName = string.Empty;
+        musicSequence = null;
         PlayMusicTrack(musicClip, loop, crossfadeTime);
     }
 
@@ -286,6 +290,7 @@ public class AudioManager : MonoBehaviour
 
     IEnumerator CrossfadeMusicTracks(int musicSourceIndex, float crossfadeDuration)
     {
+        int crossfade = ++crossfadeCount;
         float crossfadeTimer = 0.0f;
         float[] initialVolumes = new float[musicSources.Length];
         for (int i = 0; i < musicSources.Length; ++i)
@@ -316,6 +321,10 @@ public class AudioManager : MonoBehaviour
 
             crossfadeTimer += Time.deltaTime;
             yield return null;
+            if (crossfade != crossfadeCount)
+            {
+                yield break;
+            }
         }
 
         for (int i = 0; i < musicSources.Length; ++i)
@@ -398,7 +407,7 @@ public class AudioManager : MonoBehaviour
                 sfxInstances[i].userCount++;
                 return sfxInstances[i].instanceID;
             }
-            if (!sfxInstances[i].audioSource.isPlaying)
+            if (!sfxInstances[i].audioSource.isPlaying && !(sfxInstances[i].paused && sfxInstances[i].userCount > 0))
             {
                 freeInstance = sfxInstances[i];
             }
@@ -413,6 +422,7 @@ public class AudioManager : MonoBehaviour
         freeInstance.instanceID = sfxInstanceCounter;
         ++sfxInstanceCounter;
         freeInstance.userCount = 1;
+        freeInstance.paused = false;
         freeInstance.audioSource.clip = soundClip;
         freeInstance.audioSource.loop = loop;
         freeInstance.audioSource.Play();
@@ -430,6 +440,7 @@ public class AudioManager : MonoBehaviour
             if (sfxInstances[i].instanceID == instanceID)
             {
                 sfxInstances[i].audioSource.Pause();
+                sfxInstances[i].paused = true;
             }
         }
     }
@@ -445,6 +456,7 @@ public class AudioManager : MonoBehaviour
             if (sfxInstances[i].instanceID == instanceID)
             {
                 sfxInstances[i].audioSource.Play();
+                sfxInstances[i].paused = false;
             }
         }
     }

@@ -6,7 +6,7 @@ using UnityEngine;
 public class BundleRetriever 
 {
 	private static readonly string localBundleLocation = Application.persistentDataPath + "/Bundles/";
-	private static readonly string remoteBundleLocation = "http://bundles.example/test/";
+	private static readonly string remoteBundleLocation = "https://bundles.example/test/";
 	private static BundleRetriever instance;
 	
 	~BundleRetriever(){

@@ -75,9 +75,11 @@ public class EventManager
         {
             return;
         }
-        for (int i = 0; i < listeners[index].Count; ++i)
+        // A copy, so a listener may remove itself or another while the event is fired.
+        ArrayList current = new ArrayList(listeners[index]);
+        for (int i = 0; i < current.Count; ++i)
         {
-            OnEventDelegate d = listeners[index][i] as OnEventDelegate;
+            OnEventDelegate d = current[i] as OnEventDelegate;
             d(evt);
         }
     }

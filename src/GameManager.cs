@@ -278,15 +278,16 @@ public class GameManager : MonoBehaviour
 
     #region state transition events
     /// <summary>
-    /// The callback is one-shot; it is cleared after firing, so callers must register again for
-    /// each transition.
+    /// The callback is one-shot; it is cleared before firing, so callers must register again for
+    /// each transition, and may do so from inside the callback.
     /// </summary>
     void FireTransitionEnded(GameState fromState)
     {
         if (__stateTransitionEnded != null)
         {
-            __stateTransitionEnded(fromState);
+            StateTransitionCallback callback = __stateTransitionEnded;
             __stateTransitionEnded = null;
+            callback(fromState);
         }
     }
     #endregion

@@ -185,8 +185,14 @@ public class LanguageManager
 				// EXTERNAL_PATH already ends in '/', so the path holds a double slash, e.g.
 				// "Languages//French.xml".
 				FileStream fs = new FileStream(LanguageManager.EXTERNAL_PATH + "/" + xName + ".xml", FileMode.Open);
-				x = xfm.Deserialize(fs) as Language;
-				fs.Close();
+				try
+				{
+					x = xfm.Deserialize(fs) as Language;
+				}
+				finally
+				{
+					fs.Close();
+				}
 				fs  = null;
 				return x;
 			}
@@ -488,13 +494,11 @@ public class LanguageManager
 				);
 			}
 			
-			// When both X and Y are set, this second assignment resets x to the origin, so only
-			// the Y offset remains.
 			if (t.Y != 0f)
 			{
 				pText.gameObject.transform.position = new Vector3
 				(
-					t.origen.x,
+					t.origen.x + t.X,
 					t.origen.y + t.Y,
 					pText.gameObject.transform.position.z
 				);

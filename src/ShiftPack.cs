@@ -418,8 +418,8 @@ public class ShiftPack
         // Lines 0 and 1 are always the pack name and description, so the file needs at least two
         // lines and properties start at index 2.
         string[] lines = shiftList.text.Split('\n');
-        packName = lines[0];
-        packDescription = lines[1];
+        packName = lines[0].Replace("\r", string.Empty);
+        packDescription = lines[1].Replace("\r", string.Empty);
 
         // Stays null until the first [scene] header, so any property before it applies to the pack
         // itself.

@@ -43,12 +43,15 @@ public class ShowFPS : MonoBehaviour
 		timeLeft -= Time.deltaTime;
 		
 		// The frame delta is wall-clock time, while the interval counts down in scaled
-		// Time.deltaTime. E.g. at timeScale 1 a 0.02 s frame adds 50.
+		// Time.deltaTime. E.g. a 0.02 s frame adds 50; a frame within the same clock tick adds nothing.
 		curTimeDelta = (float)System.DateTime.Now.Subtract(lastTime).TotalSeconds;
 		lastTime = System.DateTime.Now;
 		
-		accum += Time.timeScale/curTimeDelta;
-		++frames;
+		if(curTimeDelta > 0f)
+		{
+			accum += 1f/curTimeDelta;
+			++frames;
+		}
 		
 		// Interval ended - update GUI text and start new interval
 		if( timeLeft <= 0.0 )

@@ -26,6 +26,29 @@ public class AudioTests : PlayerTest
 	}
 
 	[Fact]
+	public void MusicStartedDuringAFadeOutOrASequenceIsKept()
+	{
+		StartManagers();
+		AudioClip loop = Clip("Frontend/Music/BAG_Music_Menus_MainTheme_AllMldy_01");
+		AudioClip intro = Clip("Frontend/Music/BAG_Music_Menus_MainTheme_Intro");
+		AudioSource[] music = Managers.Audio.GetComponentsInChildren<AudioSource>().Where(s => s.name == "Music_Source").ToArray();
+
+		// New music during the old one's fade-out plays on after the fade ends.
+		Managers.Audio.PlayMusic(intro, true, 0f);
+		Managers.Audio.StopMusic(1f);
+		Player.RunSeconds(0.2f);
+		Managers.Audio.PlayMusic(loop, true, 0f);
+		Player.RunSeconds(1.5f);
+		Assert.Contains(music, s => s.clip == loop && s.isPlaying);
+
+		// Music played over a sequence ends the sequence: when it ends, the sequence does not come back.
+		Managers.Audio.PlayMusicSequence("menu.startup", null, new[] { loop }, true, 0f, false);
+		Managers.Audio.PlayMusic(intro, false, 0f);
+		Player.RunFrames(3);
+		Assert.DoesNotContain(music, s => s.clip == loop);
+	}
+
+	[Fact]
 	public void SoundsTakePoolSlotsAndCanBePausedResumedAndStopped()
 	{
 		StartManagers();
@@ -35,8 +58,11 @@ public class AudioTests : PlayerTest
 		Assert.Equal(8, ids.Distinct().Count());
 		Assert.Equal(-1, Managers.Audio.PlaySound(warning, false, true));
 
-		// A paused sound frees its slot; a shared one counts its users.
+		// A paused sound keeps its slot until it is stopped; a shared one counts its users.
 		Managers.Audio.PauseSound(ids[3]);
+		Assert.Equal(-1, Managers.Audio.PlaySound(warning, false, true));
+		Managers.Audio.ResumeSound(ids[3]);
+		Managers.Audio.StopSound(ids[3]);
 		int shared = Managers.Audio.PlaySound(warning, true, true);
 		Assert.NotEqual(-1, shared);
 		Assert.Equal(shared, Managers.Audio.PlaySound(warning, true, true));

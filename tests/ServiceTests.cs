@@ -17,6 +17,21 @@ public class ServiceTests : PlayerTest
 		Assert.True(MobclixAndroid.bannerHidden);
 		AdvertManager.Banner_Resume();
 		Assert.False(MobclixAndroid.bannerHidden);
+		// A turn of the device centres the shown banner on the new screen's bottom.
+		Assert.Equal(new Vector2(0f, 430f), MobclixAndroid.bannerPosition);
+		Screen.width = 480;
+		Screen.height = 320;
+		try
+		{
+			AdvertManager.Event_Orientation_Change();
+			Assert.Equal(new Vector2(80f, 270f), MobclixAndroid.bannerPosition);
+		}
+		finally
+		{
+			Screen.width = 320;
+			Screen.height = 480;
+		}
+		Assert.False(MobclixAndroid.bannerHidden);
 		AdvertManager.Banner_Hide();
 		Assert.True(MobclixAndroid.bannerHidden);
 

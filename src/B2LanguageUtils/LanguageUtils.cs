@@ -98,7 +98,7 @@ namespace B2LanguageUtils
 				string c = xInput.Substring(i, 1);
 				if (c == "\"")
 				{
-					if (i < xInput.Length - 1 && xInput.Substring(i + 1, 1) == "\"")
+					if (icb != -1 && i < xInput.Length - 1 && xInput.Substring(i + 1, 1) == "\"")
 					{
 						s += "\"";
 						i++;

@@ -25,13 +25,14 @@ public enum MobclixAndroidAd
 
 public static class MobclixAndroid
 {
-	/// Stand-in only: whether a banner has been created, and whether it is hidden.
+	/// Stand-in only: whether a banner has been created, where, and whether it is hidden.
 	public static bool bannerCreated;
+	public static Vector2 bannerPosition;
 	public static bool bannerHidden = true;
 
 	public static void setRefreshTime(long seconds) { }
 	public static float getScreenDensity() { return 1f; }
-	public static void createBanner(MobclixAndroidAd type, float x, float y) { bannerCreated = true; }
+	public static void createBanner(MobclixAndroidAd type, float x, float y) { bannerCreated = true; bannerPosition = new Vector2(x, y); }
 	public static void destroyBanner() { bannerCreated = false; bannerHidden = true; }
 	public static void hideBanner(bool hide) { bannerHidden = hide; }
 	public static void requestFullScreenAd() { }
