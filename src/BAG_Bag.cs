@@ -338,6 +338,9 @@ public class BAG_Bag : MonoBehaviour
             Managers.Audio.PlaySound((AudioClip)ResourceManager.gameplayBundle.RetrieveAsset("BAG_SFX_Event_Shift_Complete_Vox_01"));
         }
 
+        // The launching bag takes no more groceries; those added from here on go to the next bag.
+        Managers.Events.RemoveListener(OnGroceryAdded, EventKind.EventGroceryAdded);
+
         // Move groceries to this bag
         for (int i = 0; i < bagData.groceries.Count; i++)
         {

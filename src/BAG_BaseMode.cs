@@ -346,8 +346,8 @@ public abstract class BAG_BaseMode : MonoBehaviour {
         AnalyticsManager.Level_Finish(shiftDataStart, levelFailType, (int)scoringRules.score, GetStars(), shiftData.GetMedals(), GetBrokenItems(), GetBrokenItemList());
         
         // Fires the pack-finished event only when this shift moved the pack from below 1 to at
-        // least 1. This dereferences shiftPack with no null check, while Start guards it with one.
-        if (levelPackFinished < 1 && shiftDataStart.shiftPack.GetFinished() >= 1)
+        // least 1. A shift of no pack has no pack to finish, as in Start.
+        if (shiftDataStart.shiftPack != null && levelPackFinished < 1 && shiftDataStart.shiftPack.GetFinished() >= 1)
         {
             AnalyticsManager.LevelPackEvent_Finish(shiftDataStart.shiftPack);
         }
@@ -369,7 +369,7 @@ public abstract class BAG_BaseMode : MonoBehaviour {
         }
         
         //Unlock our next shift in the current shift pack
-        if (shiftSuccess)
+        if (shiftSuccess && Managers.Game.currentShiftPack != null)
         {
             Managers.Game.currentShiftPack.AttemptUnlockNextShift();
         }
@@ -645,7 +645,7 @@ public abstract class BAG_BaseMode : MonoBehaviour {
             }
             
             //Report our score to the correct leaderboard. Multiple goal types so we need to construct it by hand
-            if (SocialGamingManager.Leaderboards_IDFromPackIndex(Managers.Game.currentShiftPack.index) != string.Empty)
+            if (Managers.Game.currentShiftPack != null && SocialGamingManager.Leaderboards_IDFromPackIndex(Managers.Game.currentShiftPack.index) != string.Empty)
             {
                 SocialGamingManager.Leaderboards_ReportScore(SocialGamingManager.Leaderboards_IDFromPackIndex(Managers.Game.currentShiftPack.index), (int)starGoal.goalValue);
             }

@@ -305,9 +305,9 @@ public class BAG_Fragility : MonoBehaviour {
             BecomeBroken();
         }
         else if(weightFromAbove >= stressThreshold) {
-            if(fragilityTimer == null) {
-                // Invoke is not cancelled between frames, so the fragilityTimer null check and the
-                // recheck in ShowTimer stop a stale call from starting a timer.
+            if(fragilityTimer == null && !IsInvoking("ShowTimer")) {
+                // One call is queued at a time; the recheck in ShowTimer stops it from starting a
+                // timer once the weight has dropped again.
                 Invoke("ShowTimer", Settings.Gameplay.grocerySettleTime);
             } 
         }

@@ -101,13 +101,11 @@ public abstract class BAG_Goal : MonoBehaviour
 	//---------------------------------------------------------------------------
 	public virtual string GetFailMessage()
 	{
-		// On the first call the key is replaced by its localised string and cached in failMessage.
-		// Later calls look up that translated text as a key.
+		// failMessage keeps the key, so each call looks it up in the current language.
 		if( failMessage == string.Empty )
 		{
 			failMessage = "GamePlay.Goals.Default.Fail";
 		}
-		failMessage = LanguageManager.String_TryGetValue( failMessage );
-		return failMessage;
+		return LanguageManager.String_TryGetValue( failMessage );
 	}
 }

@@ -55,7 +55,7 @@ public class BAG_GoalAverageBagFullness
     int CalculateAverageFullness() 
     {
         // Truncated toward zero: an average of 59.9 becomes 59 and fails a threshold of 60. With
-        // no bags, 0/0 is NaN and the int cast gives an undefined value.
-        return (int)( bagFullnessTotal / (float)bagCount );
+        // no bags the average is 0.
+        return bagCount == 0 ? 0 : (int)( bagFullnessTotal / (float)bagCount );
     }
 }

@@ -66,10 +66,8 @@ public class BAG_GoalBagCount
 	{
 		if( failMessage == string.Empty )
 		{
-			// Same caching of the translated text as the base class.
 			failMessage = "GamePlay.Goals.BagCounts.Fail";
 		}
-		failMessage = LanguageManager.String_TryGetValue( failMessage );
-		return failMessage;
+		return LanguageManager.String_TryGetValue( failMessage );
 	}
 }

@@ -161,9 +161,6 @@ public class BAG_GoalBreakGrocery : BAG_Goal
 		{
 			failMessage = "GamePlay.Goals.Break.Fail";
 		}
-		// The localized text is written back into failMessage, so later calls look up the already
-		// translated string.
-		failMessage = LanguageManager.String_TryGetValue(failMessage);
-		return failMessage;
+		return LanguageManager.String_TryGetValue(failMessage);
 	}
 }

@@ -160,9 +160,7 @@ public class BAG_GoalDestroyGroceries : BAG_StarGoal
 		{
 			failMessage = "GamePlay.Goals.Destroy.Fail";
 		}
-		failMessage = LanguageManager.String_TryGetValue(failMessage);
-		
-		return failMessage;
+		return LanguageManager.String_TryGetValue(failMessage);
 	}
 	
 	public override void SkipTally()

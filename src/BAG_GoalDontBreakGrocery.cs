@@ -241,13 +241,9 @@ public class BAG_GoalDontBreakGrocery : BAG_Goal
 				failMessage = "GamePlay.Goals.DontBreakName.Fail";
 			}
 		}
-		failMessage = LanguageManager.String_TryGetValue(failMessage);
-		
 		// lastBrokenGrocery is only set by a break or fall, and the fail message is only reached
 		// after one.
-		failMessage = failMessage.Replace("<GROCERY_NAME>", lastBrokenGrocery.groceryName);
-
-		return failMessage;
+		return LanguageManager.String_TryGetValue(failMessage).Replace("<GROCERY_NAME>", lastBrokenGrocery.groceryName);
 	}
 	
 	//---------------------------------

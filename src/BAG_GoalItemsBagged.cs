@@ -147,9 +147,7 @@ public class BAG_GoalItemsBagged : BAG_StarGoal
         {
             failMessage = "GamePlay.Goals.ItemsBagged.Fail";
         }
-        // The key is replaced by its localized text and stored back into failMessage.
-        failMessage = LanguageManager.String_TryGetValue(failMessage);
-        return failMessage;
+        return LanguageManager.String_TryGetValue(failMessage);
     }
 
     public override void SkipTally()

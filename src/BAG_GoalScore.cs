@@ -26,7 +26,7 @@ public class BAG_GoalScore : BAG_StarGoal
         scoreLabels = ScoreHud.GetComponentsInChildren<SpriteText>();
         foreach( SpriteText label in scoreLabels )
         {
-            label.Text = "0";
+            label.Text = ( (int) goalValue ).ToString();
         }
         // The roll starts from the current score so the HUD does not count up from zero on show.
         tallyValue = goalValue;

@@ -59,10 +59,6 @@ public class BAG_GoalSingleBagFullness : BAG_Goal
 		{
 			failMessage = "GamePlay.Goals.SingleBagFullness.Fail";
 		}
-		failMessage = LanguageManager.String_TryGetValue(failMessage);
-		
-		failMessage = failMessage.Replace("<FULLNESS_VALUE>", bagFullnessThreshold.ToString());
-		
-		return failMessage;
+		return LanguageManager.String_TryGetValue(failMessage).Replace("<FULLNESS_VALUE>", bagFullnessThreshold.ToString());
 	}
 }

@@ -100,8 +100,6 @@ public class BAG_GoalSmashStreak : BAG_Goal
 		{
 			failMessage = "GamePlay.Goals.SmashCombo.Fail";
 		}
-		failMessage = LanguageManager.String_TryGetValue(failMessage);
-		
-		return failMessage;
+		return LanguageManager.String_TryGetValue(failMessage);
 	}
 }

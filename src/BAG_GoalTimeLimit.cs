@@ -176,9 +176,7 @@ public class BAG_GoalTimeLimit : BAG_Goal
 		{
 			failMessage = "GamePlay.Goals.Time.Fail";
 		}
-		failMessage = LanguageManager.String_TryGetValue(failMessage);
-		
-		return failMessage;
+		return LanguageManager.String_TryGetValue(failMessage);
 	}
 	
 	//---------------------------------

@@ -495,9 +495,9 @@ public class BAG_Grid : MonoBehaviour
 	public int GetBottomRow(Bounds bounds)
 	{
 		_temp_vector3 = _transform.InverseTransformPoint(bounds.min);
-		// Ceil keeps a min of 2.0001 from rounding down into the cell below, but a min of 2.4 is
-		// also treated as row 3.
-		return Mathf.CeilToInt(_temp_vector3.y);
+		// Ceil less a small tolerance: a min of 2.0001 is still row 2, but a min of 2.4 is treated
+		// as row 3.
+		return Mathf.CeilToInt(_temp_vector3.y - 0.05f);
 	}
 	public int GetRightColumn(BAG_Grocery grocery)
 	{

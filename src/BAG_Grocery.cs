@@ -407,6 +407,7 @@ public class BAG_Grocery : MonoBehaviour {
 		//Wait for all pulses
 		yield return new WaitForSeconds(blinkCount*(blinkDurationHalf*2));
 		//Revert back to original material
+		Destroy(bodyRenderer.material);
 		bodyRenderer.material = bodyMaterial;
 		//Finish
 		doingGlowEffect = false;

@@ -182,6 +182,13 @@ public class BAG_GroceryAnim : MonoBehaviour {
 		
 	}
 	
+	// The combined face mesh is this grocery's own, so it goes with it
+	private void OnDestroy() {
+		if(faceMesh != null) {
+			Destroy(faceMesh);
+		}
+	}
+	
 	// Update face from animation clips
     private void Update() {
 		//Get face sequence with highest priority

@@ -234,8 +234,10 @@ public class BAG_GroceryDrag : MonoBehaviour
         hitInfo = sphereHit[0];
         return true;
       } else if(sphereHit.Length > 1) {
-        // Compares a screen position with world positions, so the closest one is picked in mixed
-        // spaces.
+        // The touch is taken to the world, as the drag does, so it compares with the items' world
+        // positions.
+        hitPosition = Camera.main.ScreenToWorldPoint(hitPosition);
+        hitPosition.z = 0;
         float minDistSq = (hitPosition-sphereHit[0].collider.transform.position).sqrMagnitude;
         int minIndex = 0;
         for(int i = 1; i < sphereHit.Length; i++) {

@@ -440,8 +440,7 @@ public class BAG_RampageLaneScoringHooks : BAG_DefaultScoringHooks
 
 	public override void GroceryBrokenComboEnded(int numInRow)
 	{
-		// Tiers are checked from highest down so a run earns only its largest bonus. The 7-run
-		// tier grants 15 seconds though its label key says 20.
+		// Tiers are checked from highest down so a run earns only its largest bonus.
 		if (numInRow >= 10)
 		{
 			ApplyTimeBonus(30f, false);
@@ -450,7 +449,7 @@ public class BAG_RampageLaneScoringHooks : BAG_DefaultScoringHooks
 		}
 		else if (numInRow >= 7)
 		{
-			ApplyTimeBonus(15f, false);
+			ApplyTimeBonus(20f, false);
 			ShowTextVFX(new Vector2(0.5f, 0.5f), LanguageManager.String_TryGetValue("GamePlay.Scoring.EndlessRampage.Crushapalooza"), TextEffect.RotateScaleIn, Color.green, 1f, 1.15f, 0.5f);
 			ShowTextVFX(new Vector2(0.5f, 0.45f), LanguageManager.String_TryGetValue("GamePlay.Scoring.EndlessRampage.20Sec"), TextEffect.RotateScaleIn, Color.green, 1f, 0.75f, 0.75f);
 		}

@@ -31,8 +31,7 @@ public abstract class BAG_StarGoal : MonoBehaviour
         {
             failMessage = "GamePlay.Goals.Star.Fail";
         }
-        failMessage = LanguageManager.String_TryGetValue( failMessage );
-        return failMessage;
+        return LanguageManager.String_TryGetValue( failMessage );
     }
 
     // if some derived classes has other computations than just clamp 0-1: goalValue / goalThreshold then they must override this

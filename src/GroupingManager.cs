@@ -201,7 +201,13 @@ public class GroupingManager : MonoBehaviour
 
 				if (bagGroceriesFound.Count > 0)
 				{
-					break;
+					// A match that has fired this group already is passed over, so another cluster
+					// of the group can still be found.
+					if (!group.WasUsed(bagGroceriesFound[0]))
+					{
+						break;
+					}
+					bagGroceriesFound.Clear();
 				}
 				
 				// Clears visited on valid nodes after a failed search, so the next start can reach
@@ -359,6 +365,14 @@ public class Group
 	public void ResetBagTriggerCount ()
 	{
 		bagTriggerCount = 0;
+	}
+
+	/// <summary>
+	/// True when every grocery of the match has fired this group already.
+	/// </summary>
+	public bool WasUsed(List<BAG_Grocery> groceryGroup)
+	{
+		return groceryGroup.TrueForAll(usedGroceries.Contains);
 	}
 	
 	/// <summary>

@@ -85,6 +85,13 @@ public class BagTests : PlayerTest
 		Assert.Equal(GameplayState.BAGCHECK, mode.gameplayState);
 		Assert.False(tap.controlIsEnabled);
 		Assert.True(Player.RunUntil(() => mode.bag != first, 30 * 10));
+
+		// A grocery bagged while the full bag still launches goes to the new bag alone, and stays there.
+		BAG_Grocery late = SceneObjects.Bagged("Cereal.prefab", 0, 0);
+		Assert.DoesNotContain(late.groceryData, first.bagData.groceries);
+		Player.RunSeconds(2.5f);
+		Assert.True(late != null);
+		Assert.Contains(late.groceryData, mode.bag.bagData.groceries);
 		Assert.True(Player.RunUntil(() => button.bagCountLabel.Text == "2", 30 * 5));
 	}
 }

@@ -123,6 +123,20 @@ public class DragTests : PlayerTest
 		Assert.Equal(onBelt.y, grocery.transform.position.y, 3);
 		Assert.Equal(0f, Managers.Game.currentShift.scoringRules.score);
 	}
+
+	[Fact]
+	public void ATouchBetweenTwoGroceriesTakesTheNearerOne()
+	{
+		Level();
+		// The touch misses both; the nearer item lies below to the left, the other above, wide and farther off.
+		Vector3 touch = new Vector3(0f, 1f, 0f);
+		BAG_Grocery near = SceneObjects.Grocery(GroceryType.EGGS, 1, 1, touch + new Vector3(-1.2f, -1.2f, 0), typeof(BAG_Fragility));
+		BAG_Grocery far = SceneObjects.Grocery(GroceryType.CEREAL, 4, 1, touch + new Vector3(-3f, 0.5f, 0), typeof(BAG_Fragility));
+		Util.SetLayerRecursively(near.gameObject, "InBag");
+		Util.SetLayerRecursively(far.gameObject, "InBag");
+		SceneObjects.Finger(TouchPhase.Began, touch);
+		Assert.Same(near, Managers.GroceryDrag.draggedGrocery);
+	}
 }
 
 public class StageFreezerTests : PlayerTest

@@ -60,6 +60,13 @@ public class GroupingTests : PlayerTest
 		SceneObjects.Bagged("Cereal.prefab", 5, 6);
 		Player.RunSeconds(1f);
 		Assert.Equal(1, breakfast.levelTriggerCount);
+		// Without a cap per bag a new pair fires, though the used pair is found first.
+		breakfast.maxTriggersPerBag = 0;
+		SceneObjects.Bagged("Milk.prefab", 3, 6);
+		Player.RunSeconds(1f);
+		Assert.Equal(2, breakfast.levelTriggerCount);
+		breakfast.maxTriggersPerBag = 1;
+		breakfast.levelTriggerCount = 1;
 		NextBag();
 		SceneObjects.Bagged("Milk.prefab", 0, 0);
 		SceneObjects.Bagged("Cereal.prefab", 1, 4);

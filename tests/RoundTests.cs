@@ -31,4 +31,15 @@ public class RoundTests : PlayerTest
 		Assert.True(saved.GetBool("1-0" + BAG_Profile.medal1, false));
 		Assert.True(saved.GetBool("1-1" + BAG_Profile.unlocked, false));
 	}
+
+	[Fact]
+	public void ALevelOfNoPackPlaysToItsResults()
+	{
+		StartManagers();
+		SceneObjects.StartLevel("SingleBagLevel.prefab", "BAG_Loose_Level").playButton.Tap();
+		Assert.Null(Managers.Game.currentShift.shiftData.shiftPack);
+
+		Assert.True(Player.RunUntil(() => Managers.Game.currentShift.gameplayState == GameplayState.RESULTS, 30 * 60));
+		Assert.Equal(1, Managers.Game.currentShift.shiftData.successfulPlaythroughs);
+	}
 }

@@ -51,6 +51,8 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) { invokes.Add(new PendingInvoke(methodName, Time.time + time)); }
 
+		public bool IsInvoking(string methodName) { return invokes.Exists(i => i.methodName == methodName); }
+
 		public void CancelInvoke() { invokes.Clear(); }
 
 		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.methodName == methodName); }
