@@ -43,8 +43,8 @@ public class BAG_Frontend : MonoBehaviour {
 
   public void CloseDoors(float duration) {
     if(duration > 0.0f) {
-      AnimatePosition.Do(leftDoorSprite.gameObject, EZAnimation.ANIM_MODE.By, Vector3.left*10.0f, Vector3.zero, EZAnimation.linear, duration, 0.0f, null, null);
-      AnimatePosition.Do(rightDoorSprite.gameObject, EZAnimation.ANIM_MODE.By, Vector3.right*10.0f, Vector3.zero, EZAnimation.linear, duration, 0.0f, null, null);
+      AnimatePosition.Do(leftDoorSprite.gameObject, EZAnimation.ANIM_MODE.FromTo, Vector3.left*10.0f, Vector3.zero, EZAnimation.linear, duration, 0.0f, null, null);
+      AnimatePosition.Do(rightDoorSprite.gameObject, EZAnimation.ANIM_MODE.FromTo, Vector3.right*10.0f, Vector3.zero, EZAnimation.linear, duration, 0.0f, null, null);
     }
     else {
       // With no duration the doors snap straight to the closed, centred spot.

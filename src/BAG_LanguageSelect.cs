@@ -30,6 +30,8 @@ public class BAG_LanguageSelect : MonoBehaviour
 		{
 			languageSelectButtonPanel.SetActiveRecursively(false);
 			gameObject.SetActiveRecursively(false);
+			// No flags, so the menu's BringIn has none to place.
+			flagButtons = new UIButton3D[0];
 		}
 		else
 		{
@@ -140,9 +142,9 @@ public class BAG_LanguageSelect : MonoBehaviour
 			{	
 				string language = GetLanguageFromFlag(flagSprites[f]);
 				
-				// The current language's flag stays collapsed; the others stack 2 units apart
+				// The main flag's language stays collapsed; the others stack 2 units apart
 				// downward, e.g. the third shown lands at y = -6.
-				if(language != LanguageManager.language.name)
+				if(language != GetLanguageFromFlag(mainFlagIcon))
 				{
 					buttonMover.y -= 2;
 		
@@ -171,7 +173,7 @@ public class BAG_LanguageSelect : MonoBehaviour
 					Vector3.zero, new EZAnimation.Interpolator(EZAnimation.quadraticOut), 0.2f, 0f, null, null);
 		
 				FadeSprite.Do(flagSprites[f], EZAnimation.ANIM_MODE.FromTo, 
-					new Color(1, 1, 1, 0), new Color(1, 1, 1, 1), 
+					new Color(1, 1, 1, 1), new Color(1, 1, 1, 0), 
 					new EZAnimation.Interpolator(EZAnimation.linear), 0.2f, 0f, null, null);
 			}
 			

@@ -210,9 +210,8 @@ public class BAG_MainMenu : MonoBehaviour
 			// Look down
 			if(spiltGrocery.groceryAnim != null)
 				spiltGrocery.groceryAnim.StopFaceAnim(ReactionType.LookDown);
-			// Uses ANIM_MODE.By, so the grocery moves relative to where it currently is. If a
-			// cycle is cut short, any leftover offset stays on the object.
-			groceryIn = AnimatePosition.Do(spiltGrocery.gameObject, EZAnimation.ANIM_MODE.By, new Vector3(4f, -20f, 5f), new Vector3(4f, -10f, 5f), EZAnimation.bounceIn, 2.5f, 0f, null, null);
+			// From below the screen up to its spot, and back down after the cry.
+			groceryIn = AnimatePosition.Do(spiltGrocery.gameObject, EZAnimation.ANIM_MODE.FromTo, new Vector3(4f, -20f, 5f), new Vector3(4f, -10f, 5f), EZAnimation.bounceIn, 2.5f, 0f, null, null);
 
 			yield return new WaitForSeconds (3.5f);
 
@@ -222,7 +221,7 @@ public class BAG_MainMenu : MonoBehaviour
 
 			yield return new WaitForSeconds (5f);
 			// Plays the return motion of groceryIn, taking 2.5s inside the 4s wait that follows.
-			groceryOut = AnimatePosition.Do(spiltGrocery.gameObject, EZAnimation.ANIM_MODE.By, new Vector3(4f, -10f, 5f), new Vector3(4f, -20f, 5f), EZAnimation.bounceOut, 2.5f, 0f, null, null);
+			groceryOut = AnimatePosition.Do(spiltGrocery.gameObject, EZAnimation.ANIM_MODE.FromTo, new Vector3(4f, -10f, 5f), new Vector3(4f, -20f, 5f), EZAnimation.bounceOut, 2.5f, 0f, null, null);
 
 			yield return new WaitForSeconds (4f);
 		}

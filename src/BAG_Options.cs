@@ -313,7 +313,7 @@ public class BAG_Options : MonoBehaviour
 		// animating.
 		if (duration == 0 && delay == 0)
 		{
-			liteUpsellButton.transform.position = liteUpsellShowPos;
+			liteUpsellButton.transform.localPosition = liteUpsellShowPos;
 		}
 		else
 		{
@@ -333,7 +333,7 @@ public class BAG_Options : MonoBehaviour
 		
 		if (duration == 0 && delay == 0)
 		{
-			liteUpsellButton.transform.position = liteUpsellHidePos;
+			liteUpsellButton.transform.localPosition = liteUpsellHidePos;
 		}
 		else
 		{

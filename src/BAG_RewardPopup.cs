@@ -25,6 +25,7 @@ public class BAG_RewardPopup : MonoBehaviour {
 	public SpriteRoot openGlow;
 	public Collider pullCollider;
 	private bool draggingRibbon;
+	private int dragFingerId; // the finger that took the ribbon
 	private Vector3 prevPos;
 	
 	public Vector2 pullOffset;
@@ -192,14 +193,16 @@ public class BAG_RewardPopup : MonoBehaviour {
 	
 	void Update() {
 		
-		// Every touch is handled, so any touch that ends, including a second finger, stops the
-		// drag.
+		// Only the finger that took the ribbon moves it, and its lift stops the drag.
 		foreach ( Touch touch in Input.touches ) {
 			if ( touch.phase == TouchPhase.Began ) {
 				if ( IsTouchingPullArea(touch.position) ) {
 					draggingRibbon = true;
+					dragFingerId = touch.fingerId;
 					prevPos = touch.position;
 				}
+			} else if ( touch.fingerId != dragFingerId ) {
+				continue;
 			} else if ( touch.phase == TouchPhase.Moved ) {
 				if ( draggingRibbon && !didUnwrap ) {
 					UpdateRibbon( touch.position );

@@ -226,9 +226,12 @@ public class BAG_ShiftSelect : MonoBehaviour {
 
     // load select buttons for unlocked shifts
     private void LoadButtons() {
-        // This loops over all sixteen slots and indexes shifts[i] directly, so it assumes the pack
-        // has at least sixteen shifts and a grocery in every slot.
         for(int i = 0; i < shiftButtonGroceries.Length; i++) {
+            // Packs with fewer than sixteen shifts leave the remaining slots empty.
+            if(i >= Managers.Game.currentShiftPack.shifts.Count) {
+                break;
+            }
+
             // get shelf
             int shelf = i / 4;
             ShiftData currShift = Managers.Game.currentShiftPack.shifts[i];
@@ -291,6 +294,9 @@ public class BAG_ShiftSelect : MonoBehaviour {
     // set star and medal earned text based on completion
     private void PopulateShiftSelectData() {
         for(int i = 0; i < shiftButtonGroceries.Length; i++) {
+            if(i >= Managers.Game.currentShiftPack.shifts.Count) {
+                break;
+            }
             ShiftData currShift = Managers.Game.currentShiftPack.shifts[i];
             if(shiftButtons[i] != null) {
                 BAG_ShiftSelectData data = shiftButtons[i].GetComponent<BAG_ShiftSelectData>();
@@ -308,7 +314,7 @@ public class BAG_ShiftSelect : MonoBehaviour {
         // Each of the four rows is decided by its first shift, at index i*4.
         for(int i = 0; i < 4; i++) {
             // if we have previously unlocked the shift or the shift is the first shift in the row
-            if(i * 4 > Managers.Game.currentShiftPack.shifts.Count || Managers.Game.currentShiftPack.shifts[i * 4].IsUnlocked()) {
+            if(i * 4 >= Managers.Game.currentShiftPack.shifts.Count || Managers.Game.currentShiftPack.shifts[i * 4].IsUnlocked()) {
                 stageFreezer.EnableRow(i);
             } else if(BuildSettings.BuildVariant == HVBuildVariant.GameUnlock && !MoneyManager.GameUnlock_IsUnlocked() && Managers.Game.currentShiftPack.rowLockedIAP[i]) {
                 GameObject obj = Instantiate(iapRowLockPrefab, shiftSlots[i * 4].position, Quaternion.identity) as GameObject;

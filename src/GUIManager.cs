@@ -181,9 +181,11 @@ public class GUIManager : MonoBehaviour {
         fadeOverlay.gameObject.SetActiveRecursively(true);
         fadeOverlay.renderer.enabled = true;
         fadeOverlay.collider.enabled = true;
+        // Update runs the same half-second fade to black; the EZ GUI tween calls pCompleted at its end.
+        fadeOverlayStartColor = fadeOverlay.Color;
         fadeOverlayTargetColor = Color.black;
-        // This tween runs through EZ GUI, not through Update. Only the target colour is recorded,
-        // so the next Update snaps the overlay to black unless a timed fade is running.
+        fadeOverlayFadeDuration = 0.5f;
+        fadeOverlayFadeTimer = 0;
         FadeSprite.Do(fadeOverlay, EZAnimation.ANIM_MODE.By, new Color(0,0,0,0), Color.black, EZAnimation.linear, 0.5f, 0, null, pCompleted);
     }
 

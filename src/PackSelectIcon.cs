@@ -332,14 +332,16 @@ public class PackSelectIcon : MonoBehaviour, ILanguageRuntimeAsset
 
 	
 	/// <summary>
-	/// Every call creates a new text object and never reuses the old one, so calling it again
-	/// stacks duplicate labels.
+	/// The text object is made on the first call; later calls keep it.
 	/// </summary>
 	private void ShowLiteBadge()
 	{
 		// make the pack title 'faded'
 		textTitle.SetColor(new Color(0.92f, 0.90f, 0.84f, 1f)); // increase the brightness of the two colours to counteract the alpha
 		textTitleShadow.SetColor(new Color(0.52f, 0.50f, 0.44f, 1f));
+
+		if(liteUpsellBadge != null)
+			return;
 
 		GameObject liteUpsell = new GameObject("Lite_Text");
 		liteUpsellBadge = liteUpsell.AddComponent<SpriteText>();

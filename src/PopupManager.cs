@@ -56,6 +56,11 @@ public class PopupManager
             popupGeneric = _popupGeneric.GetComponent<BAG_GenericPopup>();
             popupGeneric.Show(pTitle, pIcon, pIconScale, pMessage, pButtonGoTitle, pButtonContinueTitle, pOpenedCallback, pClosedCallback, pGoButtonCallback, pContinueButtonCallback);
         }
+        else if (pIcon != null)
+        {
+            // The popup on screen keeps its own icon; the copy made for this call is not shown.
+            Object.Destroy(pIcon);
+        }
 
         return popupGeneric;
     }

@@ -7,12 +7,13 @@ public class FrontendTests : PlayerTest
 	private GameState? ended;
 
 	/// The start scene loads the frontend, whose objects bring up the managers; the game enters the main menu.
-	private void Boot()
+	private void Boot(System.Action beforeStart = null)
 	{
 		Player.Open("BAG_Startup", typeof(BAG_StartUp));
 		Player.RunFrame();
 		Assert.Equal("BAG_Frontend", Application.loadedLevelName);
 		SceneObjects.Place("Frontend.prefab");
+		if (beforeStart != null) beforeStart();
 		Managers.Game.__stateTransitionEnded = from => ended = from;
 		Assert.True(Player.RunUntil(() => ended != null, 300));
 		Assert.Equal(GameState.GAME_INIT, ended);
@@ -76,6 +77,20 @@ public class FrontendTests : PlayerTest
 	}
 
 	[Fact]
+	public void APackOfEightShiftsShowsItsEightSlots()
+	{
+		Boot();
+		Managers.Game.shiftPacks[0].shifts.RemoveRange(8, 8);
+		Screen<BAG_MainMenu>().playButton.Tap();
+		WaitForTransition(GameState.PACK_SELECT);
+		System.Array.Find((PackSelectIcon[])Object.FindObjectsOfType(typeof(PackSelectIcon)), i => i.GetPack() == Managers.Game.shiftPacks[0]).tapButton.Tap();
+		WaitForTransition(GameState.SHIFT_SELECT);
+		Assert.NotNull(Slot(7));
+		Assert.Equal(8, System.Array.FindAll((UIButton3D[])Object.FindObjectsOfType(typeof(UIButton3D)), b => b.GetComponent<BAG_ShiftSelectData>() != null).Length);
+		Assert.Empty(Player.Errors);
+	}
+
+	[Fact]
 	public void ALockedPackTellsTheStarsStillNeeded()
 	{
 		Boot();
@@ -97,6 +112,9 @@ public class FrontendTests : PlayerTest
 		// On the first boot the managers made in the frontend's Awake start first, so the frontend bundle is loaded for its doors.
 		Assert.Equal("BAG_UI_Main_Door", frontend.leftDoorSprite.renderer.material.mainTexture.name);
 		Assert.Equal("BAG_UI_Main_Door", frontend.rightDoorSprite.renderer.material.mainTexture.name);
+		// The spilt grocery comes up from below to its spot while the menu idles.
+		Transform spilt = Screen<BAG_MainMenu>().spiltGrocery.transform;
+		Assert.True(Player.RunUntil(() => Mathf.Abs(spilt.localPosition.y + 10f) < 0.01f, 30 * 15));
 		Screen<BAG_MainMenu>().playButton.Tap();
 		WaitForTransition(GameState.PACK_SELECT);
 		Player.RunSeconds(1.5f);
@@ -143,6 +161,8 @@ public class FrontendTests : PlayerTest
 		Assert.Equal(2, flags.Length);
 		Assert.Equal(0, menu.languageSelectScript.mainFlagIcon.CurAnimIndex);
 
+		// With no language set, the flags open around the main flag's.
+		LanguageManager.language = null;
 		menu.languageButton.Tap();
 		Player.RunSeconds(0.3f);
 		UIButton3D french = System.Array.Find(flags, f => ((PackedSprite)f.Data).CurAnimIndex == 1);
@@ -151,6 +171,14 @@ public class FrontendTests : PlayerTest
 		Assert.Equal("French", LanguageManager.language.name);
 		Assert.Equal("French", Managers.Profile.Settings_GetLanguage());
 		Assert.Equal(1, menu.languageSelectScript.mainFlagIcon.CurAnimIndex);
+	}
+
+	[Fact]
+	public void WithOneLanguageTheMenuComesUpWithoutItsPicker()
+	{
+		Boot(() => LanguageManager.data.RemoveAll(d => d.languageName != "English"));
+		Assert.False(Screen<BAG_MainMenu>().languageSelectScript.gameObject.active);
+		Assert.Empty(Player.Errors);
 	}
 
 	[Fact]
