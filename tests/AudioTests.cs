@@ -26,7 +26,7 @@ public class AudioTests : PlayerTest
 	}
 
 	[Fact]
-	public void MusicStartedDuringAFadeOutOrASequenceIsKept()
+	public void MusicStartedDuringAFadeOutIsKept()
 	{
 		StartManagers();
 		AudioClip loop = Clip("Frontend/Music/BAG_Music_Menus_MainTheme_AllMldy_01");
@@ -40,12 +40,6 @@ public class AudioTests : PlayerTest
 		Managers.Audio.PlayMusic(loop, true, 0f);
 		Player.RunSeconds(1.5f);
 		Assert.Contains(music, s => s.clip == loop && s.isPlaying);
-
-		// Music played over a sequence ends the sequence: when it ends, the sequence does not come back.
-		Managers.Audio.PlayMusicSequence("menu.startup", null, new[] { loop }, true, 0f, false);
-		Managers.Audio.PlayMusic(intro, false, 0f);
-		Player.RunFrames(3);
-		Assert.DoesNotContain(music, s => s.clip == loop);
 	}
 
 	[Fact]

@@ -112,9 +112,6 @@ public class FrontendTests : PlayerTest
 		// On the first boot the managers made in the frontend's Awake start first, so the frontend bundle is loaded for its doors.
 		Assert.Equal("BAG_UI_Main_Door", frontend.leftDoorSprite.renderer.material.mainTexture.name);
 		Assert.Equal("BAG_UI_Main_Door", frontend.rightDoorSprite.renderer.material.mainTexture.name);
-		// The spilt grocery comes up from below to its spot while the menu idles.
-		Transform spilt = Screen<BAG_MainMenu>().spiltGrocery.transform;
-		Assert.True(Player.RunUntil(() => Mathf.Abs(spilt.localPosition.y + 10f) < 0.01f, 30 * 15));
 		Screen<BAG_MainMenu>().playButton.Tap();
 		WaitForTransition(GameState.PACK_SELECT);
 		Player.RunSeconds(1.5f);

@@ -77,8 +77,8 @@ namespace B2LanguageUtils
 		
 		
 		/// <summary>
-		/// Parses quoted CSV; a doubled quote "" yields a literal quote and a newline inside quotes
-		/// stays in the cell.
+		/// Parses quoted CSV; inside a quoted cell a doubled quote "" yields a literal quote and a
+		/// newline stays in the cell.
 		/// </summary>
 		public static string[,] CSV_ToArray(string xInput)
 		{
