@@ -483,17 +483,9 @@ public class Group
 		
 		// Determine if all of the groceries in the grouping list have already
 		// been used to trigger this group. 
-		int usedGroceriesCounter = 0;
-		for (int i = 0; i < groceryGroup.Count; ++i)
-		{
-			if (usedGroceries.Contains(groceryGroup[i]))
-			{
-				usedGroceriesCounter++;
-			}
-		}
 		// A match is accepted if at least one grocery is new, so groceries can be shared between
 		// triggers.
-		if (usedGroceriesCounter == groceryGroup.Count)
+		if (WasUsed(groceryGroup))
 		{
 			return false;
 		}
