@@ -32,8 +32,6 @@ public class MoneyManagerGoogle
     private static bool ready = false;
     private static bool busy = false;
 
-    private static System.Action<string> im;
-
     public static void Init()
     {
         if (MoneyManagerGoogle.IsProvider())

@@ -17,7 +17,6 @@ public class RatingManager {
     private static bool conditionTime = false;
     private static bool conditionUnlock = false;
 
-    private static BAG_GenericPopup.PopUpCallback ig;
 	// ------------------------------------------------------------------------------
 	// Profiles and Text
 	//
