@@ -36,7 +36,6 @@ public class MoneyManager
 	
 	private static List<Product> purchases = new List<Product>();
 
-	private static GameManager.StateTransitionCallback ik;
 	#endregion
 	
 	#region Methods: Static
@@ -378,7 +377,7 @@ public class MoneyManagerAmazon
 		if (IsProvider())
 		{
 			Debug.Log(">> Money Manager Amazon");
-			manager = new GameObject("AmazonIAPManager").AddComponent<AmazonIAPManager>() as AmazonIAPManager;
+			manager = new GameObject("AmazonIAPManager").AddComponent<AmazonIAPManager>();
 			manager.transform.parent = Managers.instance.transform;
 			ready = false;
 			busy = true;
