@@ -145,7 +145,7 @@ public class AdvertManager
 		 * 		640x100 Banner		retina
 		 * 		1024x90 Leaderboard	ipad
 		 */
-		MobclixAndroid.createBanner((MobclixAndroidAd)(int)DeviceHelper.IOSDevice.iPhone, Screen.width * 0.5f - 160f * scale, Screen.height - 50f * scale);
+		MobclixAndroid.createBanner(MobclixAndroidAd.iPhone_320x50, Screen.width * 0.5f - 160f * scale, Screen.height - 50f * scale);
 		// Height stored in world units for layout; the banner is 50 density-scaled pixels tall.
 		adHeight = PixelHeightToWorldHeight(50f * scale);
 		MobclixAndroid.hideBanner(true);

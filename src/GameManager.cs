@@ -241,7 +241,7 @@ public class GameManager : MonoBehaviour
         while (Application.isLoadingLevel)
             yield return null;
 
-        yield return base.StartCoroutine(Managers.Gui.FadeIn(0.8f));
+        yield return StartCoroutine(Managers.Gui.FadeIn(0.8f));
 
         FireTransitionEnded(fromState);
     }
@@ -269,7 +269,7 @@ public class GameManager : MonoBehaviour
 
         // Not awaited: the fade-in runs while the music starts and the caller goes on into the
         // screen's Enter.
-        base.StartCoroutine(Managers.Gui.FadeIn(0.5f));
+        StartCoroutine(Managers.Gui.FadeIn(0.5f));
 
         AudioClip[] loopingTracks = { (AudioClip)ResourceManager.frontendBundle.RetrieveAsset("BAG_Music_Menus_MainTheme_AllMldy_01") };
         Managers.Audio.PlayMusicSequence("menu.gameplay", null, loopingTracks, true, 1f, true);

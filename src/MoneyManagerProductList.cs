@@ -14,15 +14,13 @@ public class MoneyManagerProductList
 
 	public string ValueFromProduct(MoneyManager.Product pProduct)
 	{
-		int index = -1;
-		index = this.products.IndexOf(pProduct);
+		int index = this.products.IndexOf(pProduct);
 		return index >= 0 ? this.values[index] : null;
 	}
 
 	public MoneyManager.Product? ProductFromValue(string pValue)
 	{
-		int index = -1;
-		index = this.values.IndexOf(pValue);
+		int index = this.values.IndexOf(pValue);
 		return index >= 0 ? (MoneyManager.Product?)this.products[index] : null;
 	}
 
