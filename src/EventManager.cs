@@ -33,7 +33,7 @@ public class EventManager
         }
     }
 
-    ArrayList[] listeners = new ArrayList[17];
+    ArrayList[] listeners = new ArrayList[(int)EventKind.TotalEvents];
 
     public void AddListener(OnEventDelegate newListenerDelegate, EventKind type)
     {

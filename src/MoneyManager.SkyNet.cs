@@ -41,7 +41,7 @@ public class MoneyManagerSkyNet
         {
             Debug.Log(">>> SKYNET: Purchase: " + l_String);
             SkyNetSDKController.__productPurchased = delegate(string pData) {
-                Event_Purchased(pProduct, pData != "<ERROR>");
+                Event_Purchased(pProduct, pData != SkyNetSDKController.ERROR_VALUE);
             };
             SkyNet.PurchaseProduct(l_String);
 
@@ -67,7 +67,7 @@ public class MoneyManagerSkyNet
         Util.Log(">>>>>>>>>>>>>> SKYNET : SYNC : " + pProductData);
 
         List<MoneyManager.Product> l_List = new List<MoneyManager.Product>();
-        if (pProductData != "<ERROR>")
+        if (pProductData != SkyNetSDKController.ERROR_VALUE)
         {
             string[] items = pProductData.Split(",".ToCharArray());
             for (int i = 0; i < items.Length; i++)
