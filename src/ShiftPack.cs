@@ -326,14 +326,14 @@ public class ShiftPack
 				int expectedMedals = shifts[indexFrom].medalsToUnlock;
 				if(expectedMedals > 0)
 				{
-					bool berror = true;
+					bool rowLocked = true;
 					for(int i = indexFrom; i < indexTo; i++)
 					{
-						if(shifts[i].IsUnlocked()) { berror = false; }
-						if(shifts[i].medalsToUnlock != expectedMedals) { berror = false; }
+						if(shifts[i].IsUnlocked()) { rowLocked = false; }
+						if(shifts[i].medalsToUnlock != expectedMedals) { rowLocked = false; }
 					}
 					
-					if(berror)
+					if(rowLocked)
 					{
 						rowLockedMedals[row] = expectedMedals;
 					}
@@ -343,14 +343,14 @@ public class ShiftPack
 				int expectedStars = shifts[indexFrom].starsToUnlock;
 				if(expectedStars > 0)
 				{
-					bool berror = true;
+					bool rowLocked = true;
 					for(int i = indexFrom; i < indexTo; i++)
 					{
-						if(shifts[i].IsUnlocked()) { berror = false; }
-						if(shifts[i].starsToUnlock != expectedStars) { berror = false; }
+						if(shifts[i].IsUnlocked()) { rowLocked = false; }
+						if(shifts[i].starsToUnlock != expectedStars) { rowLocked = false; }
 					}
 					
-					if(berror)
+					if(rowLocked)
 					{
 						rowLockedStars[row] = expectedStars;
 					}
