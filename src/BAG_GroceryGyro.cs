@@ -33,13 +33,12 @@ public class BAG_GroceryGyro : MonoBehaviour
 			// The angle is given the sign of the turn from the first reading (the z of their cross
 			// product), so tilting either way gives opposite x gravity.
 			float accelAngle = Vector3.Angle(initialReading, accel);
-			Vector3 tempAnglz = Vector3.Cross(initialReading, accel);
-			tempAnglz.Normalize();
-			float signedTempAnglz = 0;
-			signedTempAnglz = tempAnglz.z;
-			if(signedTempAnglz != 0)
+			Vector3 turnAxis = Vector3.Cross(initialReading, accel);
+			turnAxis.Normalize();
+			float turnAxisZ = turnAxis.z;
+			if(turnAxisZ != 0)
 			{
-				accelAngle *= signedTempAnglz/Mathf.Abs(signedTempAnglz);
+				accelAngle *= turnAxisZ/Mathf.Abs(turnAxisZ);
 			}
 			
 			Vector3 gravity = Vector3.down;
