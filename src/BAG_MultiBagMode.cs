@@ -196,7 +196,7 @@ public class BAG_MultiBagMode : BAG_BaseMode
 
 		// disable the bag button while we're bagging
 		bagButton.DisableButton();
-		base.StartCoroutine(FinishCurrentBag());
+		StartCoroutine(FinishCurrentBag());
 	}
 	
 	public virtual void OnBagFinished(EventBase evt)

@@ -114,7 +114,7 @@ public class BAG_SingleBagMode : BAG_BaseMode
 		if (!autobagAtEnd || shiftEnded)
 			return;
 		
-		base.StartCoroutine(FinishCurrentBag());
+		StartCoroutine(FinishCurrentBag());
 	}
 	
 	public void OnBagFinished(EventBase evt)
