@@ -189,12 +189,12 @@ public class PopupManager
                     // away.
                     pPopup.__closed = delegate(BAG_RewardPopup pPopupClosed)
                     {
-                        bool _popuped = RatingManager.Process(true, true, true, delegate(BAG_GenericPopup pPopupGeneric)
+                        bool ratingShown = RatingManager.Process(true, true, true, delegate(BAG_GenericPopup pPopupGeneric)
                         {
                             BAG_RewardPopup.GoToReward(pPopupGeneric, pUnlockedPack, GameState.PACK_SELECT);
                         });
 
-                        if (!_popuped)
+                        if (!ratingShown)
                         {
                             BAG_RewardPopup.GoToReward(pPopup, pUnlockedPack, GameState.PACK_SELECT);
                         }
@@ -247,12 +247,12 @@ public class PopupManager
                 // closes and any rating prompt has been dealt with.
                 pPopup.__closed = delegate(BAG_RewardPopup pPopupClosed)
                 {
-                    bool _popuped = RatingManager.Process(true, true, true, delegate(BAG_GenericPopup pPopupGeneric)
+                    bool ratingShown = RatingManager.Process(true, true, true, delegate(BAG_GenericPopup pPopupGeneric)
                     {
                         BAG_RewardPopup.GoToReward(pPopupGeneric, firstLevelInRow.shiftPack, GameState.SHIFT_SELECT);
                     });
 
-                    if (!_popuped)
+                    if (!ratingShown)
                     {
                         BAG_RewardPopup.GoToReward(pPopup, firstLevelInRow.shiftPack, GameState.SHIFT_SELECT);
                     }
